@@ -1,0 +1,34 @@
+// The start program: builds the Logo and Game scenes as Unity would, then plays an input script.
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+string sceneDir = Path.Combine(System.AppContext.BaseDirectory, "scene");
+GameObject Layout(string name) => Engine.LoadLayout(Path.Combine(sceneDir, name + ".prefab"));
+
+// Game types are named in layouts, so their assembly is loaded before any layout is read.
+System.Reflection.Assembly.Load("Game");
+
+Engine.RegisterScene("Logo", () => new GameObject("Logo").AddComponent<Logo>());
+Engine.RegisterScene("Game", () =>
+{
+    // Roots first, so Main.Awake finds them by tag.
+    Layout("GameScene");
+    Layout("Audio");
+    Layout("Environment");
+    Layout("Camera").name = "Main Camera";
+    Layout("UIRoot");
+    new GameObject("Main").AddComponent<Main>();
+});
+
+bool quit = false;
+Application.quitting += () => quit = true;
+SceneManager.LoadScene("Logo");
+
+// Frames until the Game scene is up, and one more so the loading screen shows.
+for (int i = 0; i < 10 && Engine.Find("Main") == null; i++) Engine.Step();
+Engine.Step();
+
+TextReader input = args.Length > 0 ? new StreamReader(args[0]) : System.Console.In;
+Script.Play(input, () => quit);
+return 0;

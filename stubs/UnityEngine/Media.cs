@@ -1,0 +1,127 @@
+// A stand-in for Unity's renderers, materials, animator, audio source and particle system, written from the game's calls.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Texture mainTexture;
+
+        public Material()
+        {
+        }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        Material mat;
+
+        // Handed out lazily, so a renderer from a layout always has a material to fade.
+        public Material material
+        {
+            get { return mat ?? (mat = new Material()); }
+            set { mat = value; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return material; }
+            set { mat = value; }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    // No controller runs: the last state played is recorded, parameters are only stored.
+    public class Animator : Behaviour
+    {
+        public float speed = 1f;
+        internal string state;
+        internal Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public void Play(string stateName)
+        {
+            state = stateName;
+        }
+
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            parameters[name] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            parameters[name] = value;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            parameters[name] = value;
+        }
+    }
+
+    // Playing prints a line instead of sound.
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool mute;
+        public bool loop;
+        public float volume = 1f;
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+            Log(clip);
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            Log(clip);
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void Pause()
+        {
+            isPlaying = false;
+        }
+
+        void Log(AudioClip c)
+        {
+            if (!mute && c != null)
+                System.Console.WriteLine("[sound] " + name + " plays " + c.name);
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play(bool withChildren = true)
+        {
+            isPlaying = true;
+        }
+
+        public void Stop(bool withChildren = true)
+        {
+            isPlaying = false;
+        }
+
+        public void Clear(bool withChildren = true)
+        {
+        }
+    }
+}
