@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static List<(Behaviour b, bool on)> pending = new List<(Behaviour, bool)>();
-        static readonly Dictionary<Type, PropertyInfo> isDone = new Dictionary<Type, PropertyInfo>();
         static string sceneToLoad;
         static bool inStep;
         static int depth;
@@ -140,14 +139,7 @@ namespace UnityEngine
         {
             if (frame < c.resumeFrame) return false;
             if (c.timed && Time.time + 1e-4f < c.resumeTime) return false;
-            if (c.waitFor != null && Alive(c.waitFor)) return false;
-            if (c.waitObj != null)
-            {
-                var t = c.waitObj.GetType();
-                if (!isDone.TryGetValue(t, out var p)) isDone[t] = p = t.GetProperty("isDone");
-                if (p != null && !(bool)p.GetValue(c.waitObj)) return false;
-            }
-            return true;
+            return c.waitFor == null || !Alive(c.waitFor);
         }
 
         static void Advance(Coroutine c)
@@ -160,11 +152,11 @@ namespace UnityEngine
             if (!more) { c.done = true; return; }
             object y = c.routine.Current;
             c.resumeFrame = frame + 1;
-            c.timed = false; c.waitFor = null; c.waitObj = null;
+            c.timed = false; c.waitFor = null;
             if (y is WaitForSeconds w) { c.timed = true; c.resumeTime = Time.time + w.seconds; }
             else if (y is Coroutine co) c.waitFor = co;
             else if (y is IEnumerator e) c.waitFor = StartCoroutine(c.owner, e);
-            else if (y != null && !(y is ValueType)) c.waitObj = y;
+            // null, a number or a WWW (done at once): the next frame
         }
 
         internal static void RegisterScene(string name, Action build) => scenes[name] = build;

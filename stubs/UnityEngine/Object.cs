@@ -47,7 +47,6 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj) { if (obj != null) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { if (obj != null) Engine.destroyQueue.Add(obj); }
         public static void DestroyImmediate(Object obj) { if (obj != null) obj.Kill(); }
         public static void DontDestroyOnLoad(Object target)
         {
@@ -165,7 +164,7 @@ namespace UnityEngine
             if (activeInHierarchy) Engine.Activation(this, false);
             dying = true;
             for (int i = transform.childCount - 1; i >= 0; i--) transform.GetChild(i).gameObject.Kill();
-            foreach (var c in components) if (c is MonoBehaviour m && m.awoken) Engine.Send(m, "OnDestroy");
+            foreach (var c in components.ToArray()) if (c is MonoBehaviour m && m.awoken) Engine.Send(m, "OnDestroy");
             foreach (var c in components) c.destroyed = true;
             destroyed = true;
             if (transform.parent != null && !transform.parent.destroyed) transform.parent.children.Remove(transform);
@@ -234,7 +233,6 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal bool done;
         internal Coroutine waitFor;
-        internal object waitObj;
         internal float resumeTime;
         internal int resumeFrame, gen;
         internal bool timed;

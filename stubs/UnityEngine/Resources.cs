@@ -1,6 +1,5 @@
 // Stand-in for Unity's Resources and asset types (TextAsset, Texture, Texture2D, Sprite, AudioClip) and the prefab layout loader, written from the game's calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -32,7 +31,7 @@ namespace UnityEngine
         static readonly string[] textExt = { ".json", ".txt", ".bytes", "" };
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         public static Object Load(string path, Type type)
         {
@@ -142,8 +141,7 @@ namespace UnityEngine
         static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
-            if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "Game"))
-                try { Assembly.Load("Game"); } catch (Exception) { }
+            try { Assembly.Load("Game"); } catch (Exception) { }
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a == typeof(Object).Assembly ? 0 : 1))
             {
                 if (a.IsDynamic || a.GetName().Name.StartsWith("System") || a.GetName().Name.StartsWith("Microsoft")) continue;
@@ -227,39 +225,27 @@ namespace UnityEngine
 
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            var stubs = typeof(Object).Assembly;
             if (from is Behaviour b) ((Behaviour)to).on = b.on;
             for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
-                bool stand = t.Assembly == stubs;
+                bool stand = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!stand && (f.IsNotSerialized || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                    if (!stand && (!f.IsPublic || f.IsNotSerialized)) continue;
                     object v = f.GetValue(from);
                     if (v is Object o) v = map.TryGetValue(o, out var m) ? m : o;
-                    else if (v is Array a && !(v is string))
+                    else if (v is Array a)
                     {
                         var na = (Array)a.Clone();
                         for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is Object e && map.TryGetValue(e, out var me)) na.SetValue(me, i);
                         v = na;
                     }
-                    else if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var nl = (IList)Activator.CreateInstance(v.GetType());
-                        foreach (var e in l) nl.Add(e is Object eo && map.TryGetValue(eo, out var me) ? me : e);
-                        v = nl;
-                    }
+                    // other objects: the new component's own, or a fresh one for a stand-in
                     else if (v != null && !(v is string) && !v.GetType().IsValueType)
-                    {
-                        v = f.GetValue(to);
-                        if (v == null && stand && f.FieldType.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(f.FieldType);
-                    }
+                        v = f.GetValue(to) ?? (stand && f.FieldType.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(f.FieldType) : null);
                     f.SetValue(to, v);
                 }
             }
         }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }

@@ -54,11 +54,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && (held || down);
     }
 
-    public static class Screen
-    {
-        public static int width => 720;
-        public static int height => 1280;
-    }
+    public static class Screen { public static int width => 720; public static int height => 1280; }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
@@ -71,12 +67,10 @@ namespace UnityEngine
         {
             get
             {
-                if (dataPath == null)
-                {
-                    dataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-                    if (string.IsNullOrEmpty(dataPath)) dataPath = Path.Combine(Path.GetTempPath(), "runner-game-data");
-                    Directory.CreateDirectory(dataPath);
-                }
+                if (dataPath != null) return dataPath;
+                string p = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+                dataPath = string.IsNullOrEmpty(p) ? Path.Combine(Path.GetTempPath(), "runner-game-data") : p;
+                Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
         }
@@ -94,15 +88,7 @@ namespace UnityEngine
         }
         static Store store;
         static string FilePath => Path.Combine(Application.persistentDataPath, "prefs.json");
-        static Store Data
-        {
-            get
-            {
-                if (store == null)
-                    store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
-                return store;
-            }
-        }
+        static Store Data => store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
 
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string def) => Data.s.TryGetValue(key, out var v) ? v : def;
