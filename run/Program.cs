@@ -6,9 +6,6 @@ using UnityEngine.SceneManagement;
 string sceneDir = Path.Combine(System.AppContext.BaseDirectory, "scene");
 GameObject Layout(string name) => Engine.LoadLayout(Path.Combine(sceneDir, name + ".prefab"));
 
-// Game types are named in layouts, so their assembly is loaded before any layout is read.
-System.Reflection.Assembly.Load("Game");
-
 Engine.RegisterScene("Logo", () => new GameObject("Logo").AddComponent<Logo>());
 Engine.RegisterScene("Game", () =>
 {
@@ -16,13 +13,11 @@ Engine.RegisterScene("Game", () =>
     Layout("GameScene");
     Layout("Audio");
     Layout("Environment");
-    Layout("Camera").name = "Main Camera";
+    Layout("Camera");
     Layout("UIRoot");
     new GameObject("Main").AddComponent<Main>();
 });
 
-bool quit = false;
-Application.quitting += () => quit = true;
 SceneManager.LoadScene("Logo");
 
 // Frames until the Game scene is up, and one more so the loading screen shows.
@@ -30,5 +25,5 @@ for (int i = 0; i < 10 && Engine.Find("Main") == null; i++) Engine.Step();
 Engine.Step();
 
 TextReader input = args.Length > 0 ? new StreamReader(args[0]) : System.Console.In;
-Script.Play(input, () => quit);
+Script.Play(input);
 return 0;

@@ -8,10 +8,10 @@ using UnityEngine.UI;
 
 static class Script
 {
-    public static void Play(TextReader input, Func<bool> quit)
+    public static void Play(TextReader input)
     {
         string line;
-        while (!quit() && (line = input.ReadLine()) != null)
+        while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
@@ -22,7 +22,7 @@ static class Script
             {
                 case "wait":
                     int frames = (int)Math.Round(float.Parse(arg, CultureInfo.InvariantCulture) * 60);
-                    for (int i = 0; i < frames && !quit(); i++) Engine.Step();
+                    for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Step();
                     break;
                 case "tap": Tap(arg); break;
                 case "key":
@@ -54,7 +54,7 @@ static class Script
         if (!btn.interactable || !btn.enabled) { Console.WriteLine("tap: not interactable " + path); return; }
         EventSystem.current.SetSelectedGameObject(go);
         try { btn.onClick.Invoke(); }
-        catch (Exception e) { PrintException(e); }
+        catch (Exception e) { Engine.Report(e); }
         Engine.Step();
     }
 
@@ -81,8 +81,6 @@ static class Script
         InputField field = go == null ? null : go.GetComponent<InputField>();
         if (field == null) { Console.WriteLine("type: no input field at " + parts[0]); return; }
         field.text = parts.Length > 1 ? parts[1] : "";
-        try { field.onEndEdit.Invoke(field.text); }
-        catch (Exception e) { PrintException(e); }
         Engine.Step();
     }
 
@@ -104,11 +102,5 @@ static class Script
         Console.WriteLine(line);
         foreach (Transform child in t)
             if (child.gameObject.activeSelf) Show(child, path + "/" + child.name, indent + "  ");
-    }
-
-    static void PrintException(Exception e)
-    {
-        string at = e.StackTrace == null ? "" : e.StackTrace.Split('\n')[0].Trim();
-        Console.WriteLine(e.GetType().FullName + ": " + e.Message + (at.Length > 0 ? "\n  " + at : ""));
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Selectable : MonoBehaviour
@@ -40,15 +39,11 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-
         public string text = "";
-        public SubmitEvent onEndEdit = new SubmitEvent();
     }
 
     public class Shadow : MonoBehaviour
     {
-        public Color effectColor = new Color(0, 0, 0, 0.5f);
         public Vector2 effectDistance = new Vector2(1, -1);
     }
 }
