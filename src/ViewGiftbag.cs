@@ -41,6 +41,7 @@ public class ViewGiftbag
 
     public static void Open()
     {
+        if (panel == null) Init();
         Show(list);
         Transform parent = listItem.transform.parent;
         for (int i = 0; i < packs.Length; i++)
@@ -83,6 +84,7 @@ public class ViewGiftbag
 
     static void OpenPack(string pid, int id, UnityAction callback)
     {
+        if (panel == null) Init();
         Show(pack);
         ShopItem item = DataShop.GetShopItem(pid);
         title.text = item.name;
@@ -119,7 +121,6 @@ public class ViewGiftbag
     // 打开时暂停游戏，关闭时恢复打开前的时间缩放
     static void Show(Transform part)
     {
-        if (panel == null) Init();
         if (!panel.activeSelf)
         {
             lastTimeScale = Time.timeScale;

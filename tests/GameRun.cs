@@ -1,0 +1,40 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// Runs the built start program in a child process with an input script and a fresh save folder,
+/// and returns what it printed. A run that prints an exception fails the test.
+/// </summary>
+public static class GameRun
+{
+    public const string Start = "wait 2\ntap ViewLoad/root/start\nwait 5\n";
+
+    public static string NewSave() => Directory.CreateTempSubdirectory("save").FullName;
+
+    public static string Play(string script, string save = null, params (string, string)[] env)
+    {
+        var psi = new ProcessStartInfo("dotnet", "Run.dll")
+        {
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        psi.Environment["PERSISTENT_DATA_PATH"] = save ?? NewSave();
+        foreach (var (key, value) in env) psi.Environment[key] = value;
+        using var process = Process.Start(psi);
+        var error = process.StandardError.ReadToEndAsync();
+        process.StandardInput.Write(script);
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        Assert.True(process.WaitForExit(120000), "the run did not end");
+        output += error.Result;
+        Assert.DoesNotContain("Exception", output);
+        return output;
+    }
+
+    /// <summary>What the script printed after the last line starting with marker.</summary>
+    public static string After(string output, string marker) => output.Substring(output.LastIndexOf(marker, StringComparison.Ordinal));
+}
