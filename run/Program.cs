@@ -1,29 +1,7 @@
 // The start program: builds the Logo and Game scenes as Unity would, then plays an input script.
 using System.IO;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 
-string sceneDir = Path.Combine(System.AppContext.BaseDirectory, "scene");
-GameObject Layout(string name) => Engine.LoadLayout(Path.Combine(sceneDir, name + ".prefab"));
-
-Engine.RegisterScene("Logo", () => new GameObject("Logo").AddComponent<Logo>());
-Engine.RegisterScene("Game", () =>
-{
-    // Roots first, so Main.Awake finds them by tag.
-    Layout("GameScene");
-    Layout("Audio");
-    Layout("Environment");
-    Layout("Camera");
-    Layout("UIRoot");
-    new GameObject("Main").AddComponent<Main>();
-});
-
-SceneManager.LoadScene("Logo");
-
-// Frames until the Game scene is up, and one more so the loading screen shows.
-for (int i = 0; i < 10 && Engine.Find("Main") == null; i++) Engine.Step();
-Engine.Step();
-
+Startup.Boot();
 TextReader input = args.Length > 0 ? new StreamReader(args[0]) : System.Console.In;
 Script.Play(input);
 return 0;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-static class Script
+public static class Script
 {
     public static void Play(TextReader input)
     {
