@@ -64,9 +64,10 @@ public class PassController : GameController
 
     public override void GameReStart()
     {
+        // 先重置路面：它会停掉关卡协程，放在后面会停掉开局触发的道具倒计时
+        PassGenerator.Instance.Reset();
         base.GameReStart();
         reachScoreGoal = reachKillGoal = isEnd = bossShow = false;
-        PassGenerator.Instance.Reset();
     }
 
     public override void GameQuit()
@@ -104,6 +105,7 @@ public class PassController : GameController
                 if (gameMode == 0)
                 {
                     Victory();
+                    return;
                 }
                 // 距离模式生成boss对象
                 else if(gameMode == 1)

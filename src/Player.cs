@@ -87,6 +87,7 @@ public class Player
         if (value > 0)
         {
             totalCoin += value;
+            DataHelper.Save("totalCoin", totalCoin);
             DataTask.CoinGain(totalCoin);
         }
     }

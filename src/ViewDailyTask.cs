@@ -95,7 +95,7 @@ public class ViewDailyTask
                     ButtonEffect effect = ButtonEffect.Add (trans.gameObject);
                     effect.Play (ButtonEffect.EffectType.Square, new Vector2 (140, 190), new Vector3 (-60f, -100f, 0), 0.35f);
                 }
-                else if (task.curStatus == Task.TaskStatus.COMPLETED)
+                else
                 {
                     ButtonEffect.StopEffect (trans.gameObject);
                 }
@@ -152,7 +152,7 @@ public class ViewDailyTask
                     ButtonEffect effect = ButtonEffect.Add(trans.gameObject);
                     effect.Play(ButtonEffect.EffectType.Square, new Vector2(195, 195), new Vector3(-99f, -95f, 0), 0.35f);
                 }
-                else if (task.curStatus == Task.TaskStatus.COMPLETED)
+                else
                 {
                     ButtonEffect.StopEffect(trans.gameObject);
                 }

@@ -27,6 +27,7 @@ public class ViewGiftbag
     static void Init()
     {
         panel = ViewRoot.GetPanel("ViewGiftbag");
+        panel.SetActive(false);
         list = panel.transform.Find("list");
         pack = panel.transform.Find("pack");
         listItem = list.Find("content/item").gameObject;

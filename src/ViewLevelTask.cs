@@ -33,8 +33,8 @@ public class ViewLevelTask
 
     static void BuyPack()
     {
-        // A successful purchase only hides the panel and leaves Time.timeScale at 0, unlike Close.
-        DataShop.Buy("DDXZ.And.V1.GiftPack3", 0, SimpleClose);
+        // A successful purchase closes the panel like a tap, so the run goes on.
+        DataShop.Buy("DDXZ.And.V1.GiftPack3", 0, Close);
     }
 
     public static void Open(bool isInGame = true)
