@@ -18,7 +18,7 @@ public class ClassicController : GameController
     }
 
     // 每段长度
-    private const int sectionLength = 500;
+    private const int sectionLength = 100;
     // 已通过的段数
     private int section;
 

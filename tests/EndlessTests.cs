@@ -11,10 +11,10 @@ public class EndlessTests
     const string Classic = "tap ViewHome/left/btn_enter_classic\nwait 1\n";
     const string Rank = Classic + "tap ViewReady/left/btn_rank\nwait 1\nshow ViewRank/content/self\n";
     // The road is a random level file; frames are fixed, so these lane plans (wait seconds, then
-    // key A or D) are exact per file. Crash hits three obstacles on most files; Safe at most two
-    // on most, and runs past the first 500 m section.
+    // key A or D) are exact per file. Crash hits three obstacles on most files; FirstSection
+    // at most two on most, and passes the first 100 m section and not the second.
     const string Crash = "4.95A 2.733D .667D 2A 2A .667D .667A 2D .667A .667D .667D 1.333A 1.333D .667A .667D .667A 2A 2D .667A .667D 2A 1.333D 1.933 2";
-    const string Safe = "1.5D 25.27A 10";
+    const string FirstSection = "1.5D 8.5";
 
     static string Run(string plan, string ready = "") => Classic + ready + "tap ViewReady/right/btn_start\n" + string.Concat(plan.Split(' ').Select(p =>
         "wait " + p.TrimEnd('A', 'D') + "\n" + (char.IsLetter(p[^1]) ? "key " + p[^1] + "\n" : "")));
@@ -75,10 +75,10 @@ public class EndlessTests
     public void SectionPaysFirstClearUntilTheBestSectionIsPastItThenRepeat()
     {
         string hud = "show ViewGame/top_right\n";
-        var (first, _) = PlayUntil(Run(Safe) + hud, o => !o.Contains("复活"));
+        var (first, _) = PlayUntil(Run(FirstSection) + hud, o => !o.Contains("复活"));
         Assert.Equal("1000", Value(first, "coin/value"));
         Assert.Equal("5", Value(first, "diamond/value"));
-        var (repeat, _) = PlayUntil(Run(Safe) + hud, o => !o.Contains("复活"), ("historySection", "1"));
+        var (repeat, _) = PlayUntil(Run(FirstSection) + hud, o => !o.Contains("复活"), ("historySection", "1"));
         Assert.Equal("500", Value(repeat, "coin/value"));
         Assert.Equal("0", Value(repeat, "diamond/value"));
     }
