@@ -60,6 +60,12 @@ public abstract class GameController
         Environment.Instance.SetFollow();
         // 有双倍金币就用掉一个
         isDoubleCoin = DataPowerUp.HasDoubleCoin;
+        // 准备界面买的双倍积分开局用掉一个
+        int doubleScoreID = DataPowerUp.HasDoubleScore;
+        if (doubleScoreID > 0)
+        {
+            HeroAgent.UsePowerUp(doubleScoreID, false);
+        }
         ViewGame.ShowGo();
     }
 

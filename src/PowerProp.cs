@@ -145,7 +145,8 @@ public class HPBottle : PowerProp
 
     public override void Trigger(byte type, int value)
     {
-        HeroAgent.AddHP(value);
+        // 传奇升级的血瓶回复量加在瓶子上
+        HeroAgent.AddHP(value + DataPowerUp.PlusHPbottle);
         Remove();
     }
 }
