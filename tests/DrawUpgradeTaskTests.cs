@@ -52,15 +52,17 @@ public class DrawUpgradeTaskTests
     public void LuckyDrawFirstSpinIsFreeThenShortOfCoinsOpensTheShop()
     {
         string output = GameRun.Play(GameRun.Start + S(DrawBtn) + T(DrawBtn) + S(Spin) + Draw + S(Spin) + Coins
-            + "tap " + Spin + "\nwait 7\n" + S("ViewShop/btn_close") + Coins + T("ViewShop/btn_close") + T("ViewLuckDraw/btn_close") + S(DrawBtn));
+            + T("ViewLuckDraw/btn_close") + S(DrawBtn));
         Assert.Contains("btn_draw/new_bg", Shown(output, DrawBtn));
         Assert.Contains("price_free \"免费\"", Shown(output, Spin));
         Assert.Contains("price_gold \"5000\"", Shown(output, Spin, 1));
         Assert.Equal(1000 + CoinPrize(Shown(output, "ViewAward/content/items")), Coin(output, 0));
-        // Short of 5000: the shop, and nothing taken.
-        Assert.Contains("ViewShop/btn_close", Shown(output, "ViewShop/btn_close"));
-        Assert.Equal(Coin(output, 0), Coin(output, 1));
         Assert.DoesNotContain("new_bg", Shown(output, DrawBtn, 1));
+        // Short of 5000 (the free spin taken): the shop, and nothing taken.
+        string poor = GameRun.Play(GameRun.Start + T(DrawBtn) + "tap " + Spin + "\nwait 7\n" + S("ViewShop/btn_close") + Coins,
+            Save(("luckDrawHasFree", "1")));
+        Assert.Contains("ViewShop/btn_close", Shown(poor, "ViewShop/btn_close"));
+        Assert.Equal(1000, Coin(poor, 0));
     }
 
     [Fact]

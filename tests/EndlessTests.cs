@@ -65,6 +65,7 @@ public class EndlessTests
         Assert.Equal(score, Pref(save, "historyScore"));
         Assert.Equal(score, Pref(save, "totalScore"));
         Assert.Equal("7", Pref(save, "phy"));
+        Assert.Equal((1000 + int.Parse(Value(output, "content/coin/value"))).ToString(), Pref(save, "coin"));
         Assert.Contains("left/btn_enter_classic/open", GameRun.After(output, "> show ViewHome/left"));
         Assert.Equal(score, Value(output, "self/score"));
         int last = int.Parse(Value(output, "item_200/score"));
@@ -87,10 +88,10 @@ public class EndlessTests
     public void RecordsStayUnlessBeatenWhileTotalAddsTheRun()
     {
         var (output, save) = PlayUntil(Run(Crash) + "tap ViewGiftbag/pack/btn_close\nwait 1\nshow ViewResult/content/score\n",
-            o => o.Contains("score/value"), ("historyScore", "90000"), ("historyKills", "90"), ("historySection", "3"), ("totalScore", "10"));
+            o => o.Contains("score/value"), ("historyScore", "90000"), ("historyKills", "90"), ("historySection", "9"), ("totalScore", "10"));
         Assert.Equal("90000", Pref(save, "historyScore"));
         Assert.Equal("90", Pref(save, "historyKills"));
-        Assert.Equal("3", Pref(save, "historySection"));
+        Assert.Equal("9", Pref(save, "historySection"));
         Assert.Equal((10 + int.Parse(Value(output, "score/value"))).ToString(), Pref(save, "totalScore"));
     }
 
