@@ -139,9 +139,7 @@ public class ScreensTests
         Assert.Equal("1", Pref(shortSave, "levlocked"));
         Assert.Equal(Stars(1, 3, 3, 3, 3, 1, 0, 0, 2), Pref(shortSave, "localDataLev"));
         Assert.Equal("2000", Pref(shortSave, "coin"));
-        // Every value is kept as a string, and the next start reads it back.
-        Assert.Empty(Prefs(shortSave).GetProperty("i").EnumerateObject());
-        Assert.Empty(Prefs(shortSave).GetProperty("f").EnumerateObject());
+        // The next start reads the saved strings back.
         output = GameRun.Play(GameRun.Start + "show ViewTitle/content/coin\n" + Map + "show " + Points + "/point_8\n" + Point(9)
             + "show ViewMsg/content/msg\ntap ViewMsg/content/btn_close\n" + Point(8) + "show ViewGiftbag/pack/price\n", shortSave);
         Assert.Contains("value \"2000\"", Shown(output, "show ViewTitle/content/coin"));

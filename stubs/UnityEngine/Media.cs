@@ -53,17 +53,7 @@ namespace UnityEngine
             parameters[name] = true;
         }
 
-        public void SetBool(string name, bool value)
-        {
-            parameters[name] = value;
-        }
-
         public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
-
-        public void SetInteger(string name, int value)
         {
             parameters[name] = value;
         }
@@ -75,7 +65,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute;
         public bool loop;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
 
         public void Play()

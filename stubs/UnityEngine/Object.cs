@@ -89,7 +89,6 @@ namespace UnityEngine
         public bool activeSelf => self;
         public bool activeInHierarchy => self && inScene && !dying && !destroyed && (transform.parentT == null || transform.parentT.go.activeInHierarchy);
 
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -178,7 +177,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -220,8 +218,6 @@ namespace UnityEngine
         internal int gen;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.routine == routine) c.done = true; }
         public void StopAllCoroutines() { gen++; }
     }
 

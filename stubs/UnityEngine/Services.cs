@@ -9,13 +9,12 @@ namespace UnityEngine
     public static class Time
     {
         const float Frame = 1f / 60f;
-        static double t, ut;
+        static double t;
         public static float timeScale = 1;
         public static float deltaTime => Frame * timeScale;
         public static float unscaledDeltaTime => Frame;
         public static float time => (float)t;
-        public static float unscaledTime => (float)ut;
-        internal static void Advance() { t += (double)Frame * timeScale; ut += Frame; }
+        internal static void Advance() { t += (double)Frame * timeScale; }
     }
 
     public enum KeyCode
@@ -48,7 +47,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetMouseButton(int button) => button == 0 && (held || down);
@@ -74,8 +72,7 @@ namespace UnityEngine
                 return dataPath;
             }
         }
-        public static event Action quitting;
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; quitting?.Invoke(); }
+        public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
     }
 
     public static class PlayerPrefs
@@ -83,8 +80,6 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, string> s { get; set; } = new Dictionary<string, string>();
-            public Dictionary<string, int> i { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> f { get; set; } = new Dictionary<string, float>();
         }
         static Store store;
         static string FilePath => Path.Combine(Application.persistentDataPath, "prefs.json");
@@ -92,21 +87,7 @@ namespace UnityEngine
 
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string def) => Data.s.TryGetValue(key, out var v) ? v : def;
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int def) => Data.i.TryGetValue(key, out var v) ? v : def;
-        public static float GetFloat(string key) => GetFloat(key, 0);
-        public static float GetFloat(string key, float def) => Data.f.TryGetValue(key, out var v) ? v : def;
-        public static void SetString(string key, string value) { DeleteKey(key, false); Data.s[key] = value; Save(); }
-        public static void SetInt(string key, int value) { DeleteKey(key, false); Data.i[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { DeleteKey(key, false); Data.f[key] = value; Save(); }
-        public static bool HasKey(string key) => Data.s.ContainsKey(key) || Data.i.ContainsKey(key) || Data.f.ContainsKey(key);
-        public static void DeleteKey(string key) { DeleteKey(key, true); }
-        static void DeleteKey(string key, bool save)
-        {
-            Data.s.Remove(key); Data.i.Remove(key); Data.f.Remove(key);
-            if (save) Save();
-        }
-        public static void DeleteAll() { store = new Store(); Save(); }
+        public static void SetString(string key, string value) { Data.s[key] = value; Save(); }
         public static void Save()
         {
             string tmp = FilePath + ".tmp";
