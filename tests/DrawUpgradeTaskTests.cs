@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -10,16 +11,8 @@ using Xunit;
 /// <summary>Lucky draw, props and legendary, hero upgrades and daily tasks (issue 11).</summary>
 public class DrawUpgradeTaskTests
 {
-    static string Save(params (string key, string value)[] prefs)
-    {
-        string today = DateTime.Now.ToString("yyyyMMdd"), dir = GameRun.NewSave();
-        var s = new Dictionary<string, string> { ["localDataGuide"] = "11", ["loginDay"] = today, ["signDate"] = today };
-        foreach (var (key, value) in prefs) s[key] = value;
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s }));
-        return dir;
-    }
-
-    static string Pref(string dir, string key) => JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "prefs.json"))).RootElement.GetProperty("s").GetProperty(key).GetString();
+    static string Save(params (string key, string value)[] prefs) =>
+        GameRun.Save(new[] { ("localDataGuide", "11"), ("loginDay", GameRun.Today), ("signDate", GameRun.Today) }.Concat(prefs).ToArray());
 
     static string Shown(string output, string path, int nth = 0)
     {
@@ -99,7 +92,7 @@ public class DrawUpgradeTaskTests
 
         output = GameRun.Play(GameRun.Start + T("ViewHome/right/btn_legendary") + S(item + "/progress_bg"), save);
         Assert.Contains("value \"10/10\"", Shown(output, item + "/progress_bg"));
-        Assert.Contains("\"200\":\"1&0\"", Pref(save, "localDataPowerUp"));
+        Assert.Contains("\"200\":\"1&0\"", GameRun.Pref(save, "localDataPowerUp"));
     }
 
     const string Character = "ViewCharacterNew/content", Upgrade = "ViewUpgrade/content";
@@ -119,7 +112,7 @@ public class DrawUpgradeTaskTests
         Assert.Contains("ViewShop/btn_close", Shown(output, "ViewShop/btn_close"));
         Assert.Matches("hp/level \"2/10\"[\\s\\S]*hp/btn_upgrade/cost \"1500\"[\\s\\S]*atk/level \"2/10\"[\\s\\S]*score/level \"1/10\"", Shown(output, Upgrade, 1));
         Assert.Equal(800, Coin(output, 1));
-        Assert.Contains("[1,2,2,2,1]", Pref(save, "HeroData"));
+        Assert.Contains("[1,2,2,2,1]", GameRun.Pref(save, "HeroData"));
     }
 
     [Fact]
@@ -137,7 +130,7 @@ public class DrawUpgradeTaskTests
         Assert.Equal(3, Regex.Matches(upgrade, "level \"10/10\"").Count);
         Assert.DoesNotContain("btn_full", upgrade);
         Assert.Equal(99999 - 2500 - 5000 - 5000, Coin(output, 0));
-        Assert.Contains("\"0\":[1,25,10,10,10]", Pref(save, "HeroData"));
+        Assert.Contains("\"0\":[1,25,10,10,10]", GameRun.Pref(save, "HeroData"));
     }
 
     [Fact]
@@ -177,7 +170,7 @@ public class DrawUpgradeTaskTests
         Assert.DoesNotContain("new_bg", Shown(output, TaskBtn));
         Assert.Matches("value \"0/1000\"(?![\\s\\S]*ButtonEffect)", Shown(output, row, 1));
         Assert.DoesNotContain("finished", Shown(output, box + "1"));
-        Assert.Equal("1690", Pref(save, "dailyTaskCoinBase"));
+        Assert.Equal("1690", GameRun.Pref(save, "dailyTaskCoinBase"));
     }
 }
 

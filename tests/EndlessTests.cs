@@ -19,17 +19,8 @@ public class EndlessTests
     static string Run(string plan, string ready = "") => Classic + ready + "tap ViewReady/right/btn_start\n" + string.Concat(plan.Split(' ').Select(p =>
         "wait " + p.TrimEnd('A', 'D') + "\n" + (char.IsLetter(p[^1]) ? "key " + p[^1] + "\n" : "")));
 
-    static string Save(params (string, string)[] extra)
-    {
-        string dir = GameRun.NewSave();
-        var s = new Dictionary<string, string> { ["targetLevID"] = "12", ["signDate"] = DateTime.Now.ToString("yyyyMMdd") };
-        foreach (var (k, v) in extra) s[k] = v;
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s }));
-        return dir;
-    }
-
-    static string Pref(string save, string key) =>
-        JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "prefs.json"))).RootElement.GetProperty("s").GetProperty(key).GetString();
+    static string Save(params (string, string)[] extra) =>
+        GameRun.Save(new[] { ("targetLevID", "12"), ("signDate", GameRun.Today) }.Concat(extra).ToArray());
 
     // A few starts, each on a fresh copy of the save, until the run went the planned way.
     static (string, string) PlayUntil(string script, Func<string, bool> ok, params (string, string)[] extra)
@@ -62,10 +53,10 @@ public class EndlessTests
         Assert.Contains("是否复活", output);
         Assert.Contains("title \"挑战失败\"", output);
         string score = Value(output, "score/value");
-        Assert.Equal(score, Pref(save, "historyScore"));
-        Assert.Equal(score, Pref(save, "totalScore"));
-        Assert.Equal("7", Pref(save, "phy"));
-        Assert.Equal((1000 + int.Parse(Value(output, "content/coin/value"))).ToString(), Pref(save, "coin"));
+        Assert.Equal(score, GameRun.Pref(save, "historyScore"));
+        Assert.Equal(score, GameRun.Pref(save, "totalScore"));
+        Assert.Equal("7", GameRun.Pref(save, "phy"));
+        Assert.Equal((1000 + int.Parse(Value(output, "content/coin/value"))).ToString(), GameRun.Pref(save, "coin"));
         Assert.Contains("left/btn_enter_classic/open", GameRun.After(output, "> show ViewHome/left"));
         Assert.Equal(score, Value(output, "self/score"));
         int last = int.Parse(Value(output, "item_200/score"));
@@ -89,10 +80,10 @@ public class EndlessTests
     {
         var (output, save) = PlayUntil(Run(Crash) + "tap ViewGiftbag/pack/btn_close\nwait 1\nshow ViewResult/content/score\n",
             o => o.Contains("score/value"), ("historyScore", "90000"), ("historyKills", "90"), ("historySection", "9"), ("totalScore", "10"));
-        Assert.Equal("90000", Pref(save, "historyScore"));
-        Assert.Equal("90", Pref(save, "historyKills"));
-        Assert.Equal("9", Pref(save, "historySection"));
-        Assert.Equal((10 + int.Parse(Value(output, "score/value"))).ToString(), Pref(save, "totalScore"));
+        Assert.Equal("90000", GameRun.Pref(save, "historyScore"));
+        Assert.Equal("90", GameRun.Pref(save, "historyKills"));
+        Assert.Equal("9", GameRun.Pref(save, "historySection"));
+        Assert.Equal((10 + int.Parse(Value(output, "score/value"))).ToString(), GameRun.Pref(save, "totalScore"));
     }
 
     [Fact]
@@ -107,7 +98,7 @@ public class EndlessTests
         Assert.Equal(Math.Max(201, 200 + last / 50).ToString(), Value(output, "self/rank"));
         string randomName = Value(output.Split("> tap ViewRank/content/rename/btn_confirm")[1], "self/name");
         Assert.NotEqual("", randomName);
-        Assert.Equal("跑酷王", Pref(save, "nickName"));
+        Assert.Equal("跑酷王", GameRun.Pref(save, "nickName"));
 
         string again = GameRun.Play(GameRun.Start + Rank + "show ViewRank/content/list/item_1\n", save);
         Assert.Equal(Value(output, "item_1/name"), Value(again, "item_1/name"));
@@ -132,7 +123,7 @@ public class EndlessTests
         string save = Save(("localRankers", rivals), ("isRankersUpdate", "0"));
         string output = GameRun.Play(GameRun.Start + Rank + "show ViewRank/content/list/item_1\n", save);
         Assert.Equal(!friday, Value(output, "item_1/name") == "r0");
-        Assert.Equal(friday ? "1" : "0", Pref(save, "isRankersUpdate"));
+        Assert.Equal(friday ? "1" : "0", GameRun.Pref(save, "isRankersUpdate"));
     }
 }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json;
 using Xunit;
 
 /// <summary>
@@ -12,6 +14,22 @@ public static class GameRun
     public const string Start = "wait 2\ntap ViewLoad/root/start\nwait 5\n";
 
     public static string NewSave() => Directory.CreateTempSubdirectory("save").FullName;
+
+    public static string Today => DateTime.Now.ToString("yyyyMMdd");
+
+    /// <summary>A save folder holding these PlayerPrefs strings; a later pair wins over an earlier one.</summary>
+    public static string Save(params (string key, string value)[] prefs)
+    {
+        string dir = NewSave();
+        var s = new Dictionary<string, string>();
+        foreach (var (key, value) in prefs) s[key] = value;
+        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s }));
+        return dir;
+    }
+
+    /// <summary>A PlayerPrefs string the game saved in that folder, or null.</summary>
+    public static string Pref(string save, string key) =>
+        JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "prefs.json"))).RootElement.GetProperty("s").TryGetProperty(key, out var v) ? v.GetString() : null;
 
     public static string Play(string script, string save = null, params (string, string)[] env)
     {

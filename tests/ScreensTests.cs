@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -10,20 +11,10 @@ using Xunit;
 /// </summary>
 public class ScreensTests
 {
-    static string Today => DateTime.Now.ToString("yyyyMMdd");
 
     /// <summary>A fresh save holding these PlayerPrefs strings; guides done, today begun and signed.</summary>
-    static string Save(params (string key, string value)[] prefs)
-    {
-        var s = new Dictionary<string, string> { ["localDataGuide"] = "11", ["loginDay"] = Today, ["signDate"] = Today };
-        foreach (var (key, value) in prefs) s[key] = value;
-        string dir = GameRun.NewSave();
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s, i = new { }, f = new { } }));
-        return dir;
-    }
-
-    static JsonElement Prefs(string dir) => JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "prefs.json"))).RootElement;
-    static string Pref(string dir, string key) => Prefs(dir).GetProperty("s").TryGetProperty(key, out var v) ? v.GetString() : null;
+    static string Save(params (string key, string value)[] prefs) =>
+        GameRun.Save(new[] { ("localDataGuide", "11"), ("loginDay", GameRun.Today), ("signDate", GameRun.Today) }.Concat(prefs).ToArray());
 
     /// <summary>What the nth run of a command printed, up to the next command.</summary>
     static string Shown(string output, string command, int nth = 0)
@@ -55,8 +46,8 @@ public class ScreensTests
         Assert.Contains("show: inactive ViewMsg", output);
         // K cleared the day, so home's next open is a new day: the free draw is back.
         Assert.Contains("btn_draw/new_bg", Shown(output, "show ViewHome/left/btn_draw", 1));
-        Assert.Equal("0", Pref(save, "luckDrawHasFree"));
-        Assert.Equal(Today, Pref(save, "loginDay"));
+        Assert.Equal("0", GameRun.Pref(save, "luckDrawHasFree"));
+        Assert.Equal(GameRun.Today, GameRun.Pref(save, "loginDay"));
         Assert.EndsWith("Application.Quit", output.TrimEnd());
     }
 
@@ -135,10 +126,10 @@ public class ScreensTests
         Assert.Contains("price \"免费\"", output);
         Assert.Contains("Star:10 unlockStar:14  targetLevID:9", output);
         Assert.Contains("point_9/lock/value \"14\"", Shown(output, "show " + Points + "/point_9"));
-        Assert.Equal("9", Pref(shortSave, "targetLevID"));
-        Assert.Equal("1", Pref(shortSave, "levlocked"));
-        Assert.Equal(Stars(1, 3, 3, 3, 3, 1, 0, 0, 2), Pref(shortSave, "localDataLev"));
-        Assert.Equal("2000", Pref(shortSave, "coin"));
+        Assert.Equal("9", GameRun.Pref(shortSave, "targetLevID"));
+        Assert.Equal("1", GameRun.Pref(shortSave, "levlocked"));
+        Assert.Equal(Stars(1, 3, 3, 3, 3, 1, 0, 0, 2), GameRun.Pref(shortSave, "localDataLev"));
+        Assert.Equal("2000", GameRun.Pref(shortSave, "coin"));
         // The next start reads the saved strings back.
         output = GameRun.Play(GameRun.Start + "show ViewTitle/content/coin\n" + Map + "show " + Points + "/point_8\n" + Point(9)
             + "show ViewMsg/content/msg\ntap ViewMsg/content/btn_close\n" + Point(8) + "show ViewGiftbag/pack/price\n", shortSave);
@@ -151,7 +142,7 @@ public class ScreensTests
         output = GameRun.Play(script, enough);
         Assert.Contains("Star:18 unlockStar:14  targetLevID:9", output);
         Assert.DoesNotContain("point_9/lock", Shown(output, "show " + Points + "/point_9"));
-        Assert.Equal("0", Pref(enough, "levlocked"));
+        Assert.Equal("0", GameRun.Pref(enough, "levlocked"));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using UnityEngine;
@@ -16,14 +17,8 @@ public class ShopTests
 
     internal static void Has(string output, params string[] parts) { foreach (string part in parts) Assert.Contains(part, output); }
 
-    static string Save(params (string key, string value)[] prefs)
-    {
-        var s = new Dictionary<string, string> { ["localDataGuide"] = "11", ["signDate"] = System.DateTime.Now.ToString("yyyyMMdd") };
-        foreach (var (key, value) in prefs) s[key] = value;
-        string dir = GameRun.NewSave();
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s, i = new { }, f = new { } }));
-        return dir;
-    }
+    static string Save(params (string key, string value)[] prefs) =>
+        GameRun.Save(new[] { ("localDataGuide", "11"), ("signDate", GameRun.Today) }.Concat(prefs).ToArray());
 
     [Fact]
     public void PayBoxAnswersUnpaidOnBothButtonsAndClosesOnOutsideTap()

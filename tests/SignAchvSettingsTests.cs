@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -14,24 +15,10 @@ using Xunit;
 /// </summary>
 public class SignAchvSettingsTests
 {
-    static string Today => DateTime.Now.ToString("yyyyMMdd");
     static string Yesterday => DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
 
     /// <summary>A fresh save folder holding the given PlayerPrefs strings, guides finished.</summary>
-    static string Save(params (string key, string value)[] prefs)
-    {
-        var s = new Dictionary<string, string> { ["localDataGuide"] = "11" };
-        foreach (var (key, value) in prefs) s[key] = value;
-        string dir = GameRun.NewSave();
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s, i = new { }, f = new { } }));
-        return dir;
-    }
-
-    static string Pref(string dir, string key)
-    {
-        using var doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "prefs.json")));
-        return doc.RootElement.GetProperty("s").TryGetProperty(key, out var v) ? v.GetString() : null;
-    }
+    static string Save(params (string key, string value)[] prefs) => GameRun.Save(prefs.Prepend(("localDataGuide", "11")).ToArray());
 
     const string Sign = "tap ViewSign/content/btn_sign\nwait 1\n";
     const string Achv = "tap ViewHome/left/btn_achv\nwait 1\nshow ViewAchv/content/list\n";
@@ -50,33 +37,33 @@ public class SignAchvSettingsTests
         Assert.Contains("btn_sign/label \"已签到\"", sign);
         Assert.Contains("tap: not interactable ViewSign/content/btn_sign", output);
         Assert.Contains("coin/value \"2000\"", GameRun.After(output, "> show ViewTitle"));
-        Assert.Equal("1", Pref(save, "signDays"));
-        Assert.Equal(Today, Pref(save, "signDate"));
+        Assert.Equal("1", GameRun.Pref(save, "signDays"));
+        Assert.Equal(GameRun.Today, GameRun.Pref(save, "signDate"));
     }
 
     [Fact]
     public void SignInDayRule()
     {
         // Signed today, or the levels not far enough: no sign-in view.
-        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", Save(("targetLevID", "5"), ("signDate", Today))));
+        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", Save(("targetLevID", "5"), ("signDate", GameRun.Today))));
         Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", Save(("targetLevID", "4"))));
         // A new day gives the next day's reward.
         string save = Save(("targetLevID", "5"), ("signDays", "2"), ("signDate", Yesterday));
         string output = GameRun.Play(GameRun.Start + Sign + "show ViewAward/content/items\n", save);
         Assert.Contains("item_0/num \"x2000\"", GameRun.After(output, "> show ViewAward"));
-        Assert.Equal("3", Pref(save, "signDays"));
+        Assert.Equal("3", GameRun.Pref(save, "signDays"));
         // After seven days the week starts again at day 1.
         save = Save(("targetLevID", "5"), ("signDays", "7"), ("signDate", Yesterday));
         output = GameRun.Play(GameRun.Start + "show ViewSign/content/days\n" + Sign + "show ViewAward/content/items\n", save);
         Assert.DoesNotContain("/got", GameRun.After(output, "> show ViewSign"));
         Assert.Contains("item_0/num \"x1000\"", GameRun.After(output, "> show ViewAward"));
-        Assert.Equal("1", Pref(save, "signDays"));
+        Assert.Equal("1", GameRun.Pref(save, "signDays"));
     }
 
     [Fact]
     public void AchievementReachedIsTakenOnceForItsReward()
     {
-        string save = Save(("targetLevID", "5"), ("signDate", Today), ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
+        string save = Save(("targetLevID", "5"), ("signDate", GameRun.Today), ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
         string output = GameRun.Play(GameRun.Start + "show ViewHome/left/btn_achv\n" + Achv
             + "tap ViewAchv/content/list/item_0/btn_get\nwait 1\nshow ViewAchv/content/list/item_0\nshow ViewTitle/content/diamond\n"
             + "tap ViewAchv/content/list/item_0/btn_get\n", save);
@@ -85,14 +72,14 @@ public class SignAchvSettingsTests
         Assert.Contains("item_0/got", GameRun.After(output, "> show ViewAchv/content/list/item_0"));
         Assert.Contains("diamond/value \"25\"", GameRun.After(output, "> show ViewTitle"));
         Assert.Contains("tap: inactive ViewAchv/content/list/item_0/btn_get", output);
-        Assert.Equal("[0]", Pref(save, "localAchv"));
+        Assert.Equal("[0]", GameRun.Pref(save, "localAchv"));
     }
 
     [Fact]
     public void AchievementStatesAndEveryGoalReachable()
     {
         // Taken ones show got and no button, unreached ones neither; nothing to take: no badge.
-        string save = Save(("targetLevID", "5"), ("signDate", Today), ("localAchv", "[0]"),
+        string save = Save(("targetLevID", "5"), ("signDate", GameRun.Today), ("localAchv", "[0]"),
             ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
         string output = GameRun.Play(GameRun.Start + "show ViewHome/left/btn_achv\n" + Achv, save);
         Assert.DoesNotContain("new_bg", GameRun.After(output, "> show ViewHome/left/btn_achv").Split("> tap")[0]);
@@ -103,7 +90,7 @@ public class SignAchvSettingsTests
         Assert.DoesNotContain("item_1/btn_get", list);
         Assert.DoesNotContain("item_1/got", list);
         // Four heroes at level 25 and all 36 stars reach every goal.
-        save = Save(("targetLevID", "15"), ("signDate", Today), ("localDataLev", "1&3&3&3&1&3&3&3&1&3&3&3&1&3&3&3"),
+        save = Save(("targetLevID", "15"), ("signDate", GameRun.Today), ("localDataLev", "1&3&3&3&1&3&3&3&1&3&3&3&1&3&3&3"),
             ("HeroData", "{\"0\":[1,25,1,1,1],\"1\":[1,25,1,1,1],\"2\":[1,25,1,1,1],\"3\":[1,25,1,1,1]}"));
         list = GameRun.After(GameRun.Play(GameRun.Start + Achv, save), "> show ViewAchv");
         for (int id = 0; id < 14; id++) Assert.Contains("item_" + id + "/btn_get", list);
@@ -178,7 +165,7 @@ public class SignAchvSettingsTests
         Assert.Contains("点击这里进入闯关模式", step2.Split("> tap")[0]);
         Assert.Contains("ViewGuide/hand", step2.Split("> tap")[0]);
         Assert.Contains("show: inactive ViewGuide", GameRun.After(output, "> show ViewGuide"));
-        Assert.Equal("10", Pref(save, "localDataGuide"));
+        Assert.Equal("10", GameRun.Pref(save, "localDataGuide"));
         // Restarted: the first guide stays finished, the next one shows.
         output = GameRun.Play(GameRun.Start + "show ViewGuide/dialog\n", save);
         Assert.Contains("传奇属性", GameRun.After(output, "> show ViewGuide"));
