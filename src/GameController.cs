@@ -17,6 +17,8 @@ public abstract class GameController
     // 积分倍率加成
     protected int plusScoreRate;
     protected bool isDoubleScore;
+    // 准备界面随机买到的积分加成，百分比
+    protected int extraScoreRate;
     // 本局使用的道具数
     protected int powerUpsCount;
 
@@ -60,6 +62,9 @@ public abstract class GameController
         Environment.Instance.SetFollow();
         // 有双倍金币就用掉一个
         isDoubleCoin = DataPowerUp.HasDoubleCoin;
+        // 准备界面的随机加成本局用掉：攻击已算进主角，积分加成留给本局
+        extraScoreRate = DataPowerUp.extraScoreRate;
+        DataPowerUp.ExtraPlusClear();
         // 准备界面买的双倍积分开局用掉一个
         int doubleScoreID = DataPowerUp.HasDoubleScore;
         if (doubleScoreID > 0)
@@ -72,7 +77,8 @@ public abstract class GameController
     // 返回实际增加的积分
     public int ScoreAdd(float value)
     {
-        float rate = (1 + plusScoreRate) * (1 + DataPowerUp.extraScoreRate / 100f);
+        // 主角的积分加成和随机积分加成都是百分比
+        float rate = (1 + plusScoreRate) * (1 + (HeroAgent.PlusScoreRate + extraScoreRate) / 100f);
         if (isDoubleScore)
         {
             rate *= 2;

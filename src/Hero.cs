@@ -522,10 +522,11 @@ public class Hero : MonoBehaviour {
 
     public void Degenerate()
     {
-        // Integer halving loses odd remainders, e.g. 75 hp becomes 37; birthHP keeps the doubled
-        // value.
+        // Integer halving loses odd remainders, e.g. 75 hp becomes 37; birthHP halves with them,
+        // so a revive gives the hp of the hero's current form.
         maxHp /= 2;
         hp /= 2;
+        birthHP /= 2;
         ViewGame.UpdateHP(hp, maxHp);
 
         mpRate /= 2;

@@ -19,10 +19,8 @@ public class Juccumy : Hero {
 
     void DoubleJumpTrriger()
     {
-        
-
-        // Stops every coroutine on this hero, including any started by the base class.
-        StopAllCoroutines();
+        // The base class's coroutines (the mech's IEEvolve) go on; no cooldown is running here,
+        // since the double jump comes back only when one ends.
         StartCoroutine(CDCool());
     }
 

@@ -109,6 +109,13 @@ public class SoundManage : MonoBehaviour
         DataHelper.Save("BGMMute", isMute ? 1 : 0);
     }
 
+    // A pause silences the music without touching the saved switch; unpausing gives back what
+    // the switch says.
+    public static void PauseBGM(bool isPause)
+    {
+        audioBGM.mute = isPause || !isBGMEnable();
+    }
+
     public static void SetSoundMute(bool isMute)
     {
         audioSound.mute = isMute;

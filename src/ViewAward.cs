@@ -41,7 +41,7 @@ public class ViewAward
     {
         if (panel == null) Init();
         panel.SetActive(true);
-        panel.transform.SetAsLastSibling();
+        ViewRoot.SetTop(panel.transform);
         title.text = str;
         callback = call;
 

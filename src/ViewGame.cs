@@ -214,12 +214,12 @@ public class ViewGame
     {
         dialogs.SetActive(true);
         pause_dialog.SetActive(true);
-        // Gameplay is paused before the background music is muted; CloseDialog turns the music
-        // back on.
+        // Gameplay is paused before the background music is muted; CloseDialog gives the music
+        // back as the settings switch has it.
         GameAttribute.curController.GamePause();
 
         AndroidInterface.Instance.GamePause();
-        SoundManage.SetBGMMute(true);
+        SoundManage.PauseBGM(true);
     }
     private static void ClickContinue()
     {
@@ -265,8 +265,8 @@ public class ViewGame
         GameAttribute.curController.End();
     }
     /// <summary>
-    /// Shared close for the pause, revive and start banner dialogs; it always unmutes the music,
-    /// also after the start banner.
+    /// Shared close for the pause, revive and start banner dialogs; the music goes back to the
+    /// settings switch, also after the start banner.
     /// </summary>
     private static void CloseDialog()
     {
@@ -274,7 +274,7 @@ public class ViewGame
         goImage.gameObject.SetActive(false);
         dialogs.SetActive(false);
 
-        SoundManage.SetBGMMute(false);
+        SoundManage.PauseBGM(false);
     }
     public static void UpdateScore(int value)
     {

@@ -129,7 +129,7 @@ public class ViewGiftbag
             pack.gameObject.SetActive(false);
         }
         panel.SetActive(true);
-        panel.transform.SetAsLastSibling();
+        ViewRoot.SetTop(panel.transform);
         Time.timeScale = 0;
 
         part.gameObject.SetActive(true);

@@ -44,7 +44,7 @@ public class ViewGuide
 
         if (panel == null) Init();
         panel.SetActive(true);
-        panel.transform.SetAsLastSibling();
+        ViewRoot.SetTop(panel.transform);
         stepIndex = 0;
         ShowStep();
     }

@@ -13,6 +13,7 @@ public class ViewMsg
 	private static Button btn_confirm;
     private static Text msg;
     private static Text tit;
+    private static float lastTimeScale = 1;
 
 	private static void Init()
 	{
@@ -48,13 +49,14 @@ public class ViewMsg
 
     static void Show()
     {
+        if (panel == null || !panel.activeSelf) lastTimeScale = Time.timeScale;
         if (panel == null)
         {
             Init();
         }
 		panel.SetActive(true);
-		// Play is paused while the box is up; Close sets the time scale back to 1, not to any
-		// earlier value.
+		ViewRoot.SetTop(panel.transform);
+		// Play is paused while the box is up; Close gives back the time scale it found.
 		Time.timeScale = 0;
         content.transform.localScale = Vector3.one;
         // SetUpdate(true) makes the pop-in scale run on unscaled time, so it still plays with
@@ -64,7 +66,7 @@ public class ViewMsg
 
 	private static void Close()
 	{
-		Time.timeScale = 1;
+		Time.timeScale = lastTimeScale;
 		panel.SetActive(false);
 	}
 }

@@ -36,6 +36,7 @@ public class ViewPayBox
         }
 
         panel.SetActive(true);
+        ViewRoot.SetTop(panel.transform);
 
         content.transform.localScale = Vector3.one;
         content.transform.DOScale(Vector3.zero, 0.2f).From().SetUpdate(true).Restart();

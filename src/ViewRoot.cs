@@ -20,10 +20,16 @@ public class ViewRoot
     {
         GameObject panel = Object.Instantiate(Resources.Load<GameObject>("UI/" + name), uiRoot);
         panel.name = name;
-        // 飘字层始终在最上面
+        SetTop(panel.transform);
+        return panel;
+    }
+
+    // 界面放到最上面，飘字层始终在它之上
+    public static void SetTop(Transform panel)
+    {
+        panel.SetAsLastSibling();
         Transform widget = uiRoot.Find("ViewWidget");
         if (widget != null) widget.SetAsLastSibling();
-        return panel;
     }
 
     // 开关界面点击

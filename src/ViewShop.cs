@@ -34,7 +34,7 @@ public class ViewShop
         if (panel == null) Init();
         overOther = overOtherView;
         panel.SetActive(true);
-        panel.transform.SetAsLastSibling();
+        ViewRoot.SetTop(panel.transform);
         content.anchoredPosition = new Vector2(0, 1280);
         content.DOAnchorPosY(0, time);
         btn_close.anchoredPosition = new Vector2(0, -70);

@@ -215,7 +215,8 @@ public class ScreensTests
         string bar = "show ViewGame/right/run_bar\n";
         string output = GameRun.Play(GameRun.Start + Map + Point(1) + "tap ViewReady/right/btn_start\ntap ViewReady/right/btn_task\nwait 1\n"
             + "show ViewTitle/content/phy\ntap ViewLevelTask/bg\nwait 3\n" + bar + "key Escape\nwait 2\n" + bar
-            + "tap ViewMsg/content/btn_close\nwait 1\n" + bar + "key Escape\ntap ViewMsg/content/btn_confirm\n", Save());
+            + "tap ViewMsg/content/btn_close\nwait 1\n" + bar + "tap ViewGame/top_left/btn_pause\nwait 0.5\n" + bar
+            + "key Escape\ntap ViewMsg/content/btn_close\nwait 2\n" + bar + "key Escape\ntap ViewMsg/content/btn_confirm\n", Save());
         Assert.Contains("tap: UI events off", output);
         Assert.Contains("phy/value \"7/8\"", Shown(output, "show ViewTitle/content/phy"));
         Assert.Contains("GA.StartLevel level1", output);
@@ -223,6 +224,8 @@ public class ScreensTests
         Assert.DoesNotContain("fill=0\n", run + "\n");
         Assert.Equal(run.Split('\n')[2], paused.Split('\n')[2]);
         Assert.NotEqual(paused.Split('\n')[2], resumed.Split('\n')[2]);
+        // A box closed over the pause dialog leaves the run paused.
+        Assert.Equal(Shown(output, bar.Trim(), 3).Split('\n')[2], Shown(output, bar.Trim(), 4).Split('\n')[2]);
         Assert.EndsWith("Application.Quit", output.TrimEnd());
     }
 

@@ -25,9 +25,14 @@ public class ShopTests
     {
         string output = GameRun.Play(GameRun.Start + "tap ViewHome/right/btn_gift\nwait 1\ntap ViewGiftbag/list/content/item_0\nwait 1\n" + Buy
             + "show ViewPayBox\n" + Sms + "show ViewMsg/content/msg\ntap ViewPayBox/content/btn_channel\nwait 0.5\ntap ViewPayBox/bg\nwait 0.5\n"
-            + "show ViewPayBox\n");
+            + "show ViewPayBox\ntap ViewMsg/content/btn_confirm\ntap ViewGiftbag/pack/btn_close\nwait 1\ntap ViewGiftbag/list/content/item_0\nwait 1\n"
+            + Buy + Sms + "show Canvas\n");
         Has(output, "ViewPayBox/content/btn_channel", Pay + "GiftPack3 20元 sms: unpaid", Pay + "GiftPack3 20元 channel: unpaid",
             "msg \"支付未成功\"", "show: inactive ViewPayBox");
+        // Opened again, the pack stays under its pay box, the message and the tips.
+        string[] views = GameRun.After(output, "> show Canvas").Split('\n').Where(l => l.StartsWith("  Canvas/") && !l.Substring(9).Contains('/'))
+            .Select(l => l.Trim()).ToArray();
+        Assert.Equal(new[] { "Canvas/ViewGiftbag", "Canvas/ViewPayBox", "Canvas/ViewMsg", "Canvas/ViewWidget" }, views.TakeLast(4));
     }
 
     [Fact]
@@ -154,9 +159,15 @@ public class ShopPaidTests
             output = game.Play("tap ViewGame/left/powerUp_302\nwait 0.5\nshow ViewGiftbag\n" + Sms + "show ViewGame/left\n");
             Has(output, "show: inactive ViewGiftbag", Pay + "UniqueSkill1 2元 sms: paid", "powerUp_302/value \"5\"");
 
+            // After the mech, a revive gives the hp of the hero's own form.
+            static float Width(string path) => Find("ViewGame/top_left/" + path).GetComponent<RectTransform>().sizeDelta.x;
+            float full = Width("hp/value"), max = Width("hp");
+            game.Play("tap ViewGame/left/powerUp_204\nwait 8.5\n");
             ViewGame.ShowReviveDialog("还差10米");
             output = game.Play("wait 1.5\nshow ViewGiftbag/pack/tip\n" + Buy + Sms + "show ViewGiftbag\n");
             Has(output, "tip \"还差10米\"", Pay + "Revive1 2元 sms: paid");
+            Assert.Equal(max, Width("hp"));
+            Assert.Equal(full, Width("hp/value"));
             Assert.Contains("show: inactive ViewGiftbag", output);
             Assert.Equal(1f, Time.timeScale);
         }

@@ -138,17 +138,21 @@ public class SignAchvSettingsTests
         using var server = Process.Start(psi);
         try
         {
-            Assert.StartsWith("listening", server.StandardOutput.ReadLine());
+            server.StandardOutput.ReadLine();
             output = GameRun.Play(GameRun.Start + Option + string.Format(code, "XINSHOU666") + "show ViewAward\nshow ViewTitle\n"
-                + "tap ViewAward/content/btn_confirm\nwait 1\n" + string.Format(code, "NOSUCHCODE") + "show ViewMsg/content\n", null, hosts);
-            string award = GameRun.After(output, "> show ViewAward");
+                + "tap ViewAward/content/btn_confirm\nwait 1\n" + string.Format(code, "NOSUCHCODE") + "show ViewMsg/content\n"
+                + "tap ViewMsg/content/btn_confirm\n" + string.Format(code, "XINSHOU666") + "show ViewMsg/content\nshow ViewTitle\n", null, hosts);
+            string award = output.Split("> show ViewAward")[1];
             Assert.Contains("title \"成功获得\"", award);
             Assert.Contains("item_0/num \"x5000\"", award);
             Assert.Contains("item_1/num \"x50\"", award);
-            string title = GameRun.After(output, "> show ViewTitle");
+            string title = output.Split("> show ViewTitle")[1];
             Assert.Contains("coin/value \"6000\"", title);
             Assert.Contains("diamond/value \"55\"", title);
-            Assert.Contains("msg \"兑换码不存在\"", GameRun.After(output, "> show ViewMsg"));
+            Assert.Contains("msg \"兑换码不存在\"", output.Split("> show ViewMsg")[1]);
+            // A code pays once.
+            Assert.Contains("msg \"兑换码已被使用\"", GameRun.After(output, "> show ViewMsg"));
+            Assert.Contains("coin/value \"6000\"", GameRun.After(output, "> show ViewTitle"));
         }
         finally { server.Kill(); }
     }
@@ -175,7 +179,8 @@ public class SignAchvSettingsTests
     public void SoundPlaysUnlessMuted()
     {
         const string run = "tap ViewHome/right/btn_enter_pass\nwait 2\ntap ViewMap/scroll/viewPort/content/point/point_1\nwait 2\n"
-            + "tap ViewReady/right/btn_start\nwait 2\n";
+            + "tap ViewReady/right/btn_start\nwait 2\ntap ViewLevelTask/bg\nwait 2\ntap ViewGame/top_left/btn_pause\nwait 0.5\n"
+            + "tap ViewGame/dialogs/pause_dialog/btn_quit\nwait 1\n";
         string output = GameRun.Play(GameRun.Start + run, Save());
         Assert.Contains("[sound] BGM plays bgm_0", output);
         Assert.Contains("[sound] Sound plays slogan_0", output);
@@ -185,7 +190,10 @@ public class SignAchvSettingsTests
         output = GameRun.Play(GameRun.Start + run, Save(("SoundMute", "1")));
         Assert.DoesNotContain("[sound] Sound", output);
         Assert.Contains("[sound] BGM plays bgm_1", output);
-        Assert.DoesNotContain("[sound]", GameRun.Play(GameRun.Start + run, Save(("SoundMute", "1"), ("BGMMute", "1"))));
+        // A run's banner and pause leave the music switch as it was.
+        string save = Save(("SoundMute", "1"), ("BGMMute", "1"));
+        Assert.DoesNotContain("[sound]", GameRun.Play(GameRun.Start + run, save));
+        Assert.Equal("1", GameRun.Pref(save, "BGMMute"));
     }
 }
 

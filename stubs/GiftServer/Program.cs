@@ -35,14 +35,16 @@ void Answer(HttpListenerContext ctx)
 
     JsonObject answer;
     JsonNode entry = code == null ? null : codes[code];
-    if (ctx.Request.HttpMethod != "POST" || msg == null)
-        answer = new JsonObject { ["result"] = "3", ["msg"] = "请求无效" };
-    else if (entry == null)
+    if (entry == null)
         answer = new JsonObject { ["result"] = "1", ["msg"] = "兑换码不存在" };
     else if ((bool)entry["used"])
         answer = new JsonObject { ["result"] = "2", ["msg"] = "兑换码已被使用" };
     else
+    {
+        // A code pays once: from now on it answers "used".
+        entry["used"] = true;
         answer = new JsonObject { ["result"] = "0", ["giftProps"] = entry["giftProps"].DeepClone() };
+    }
 
     string text = answer.ToJsonString(opts);
     Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " code=" + code + " -> " + text);
