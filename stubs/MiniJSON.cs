@@ -72,11 +72,8 @@ public class MiniJSON
                 foreach (object item in list) Write(w, item);
                 w.WriteEndArray();
                 break;
-            case float f: w.WriteNumberValue(f); break;
             case double d: w.WriteNumberValue(d); break;
-            case decimal m: w.WriteNumberValue(m); break;
-            case ulong u: w.WriteNumberValue(u); break;
-            case sbyte or byte or short or ushort or int or uint or long: w.WriteNumberValue(Convert.ToInt64(v)); break;
+            case byte or int: w.WriteNumberValue(Convert.ToInt32(v)); break;
             default: w.WriteStringValue(v.ToString()); break;
         }
     }

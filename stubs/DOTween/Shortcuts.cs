@@ -137,6 +137,5 @@ namespace DG.Tweening
         public static Tweener DOFade(this Graphic g, float endValue, float duration) { return Fade(g, () => g.color, c => g.color = c, endValue, duration); }
 
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
-        public static int DOKill(this Material target, bool complete = false) { return DOTween.Kill(target, complete); }
     }
 }

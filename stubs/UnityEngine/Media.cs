@@ -15,20 +15,12 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material mat;
 
         // Handed out lazily, so a renderer from a layout always has a material to fade.
         public Material material
         {
             get { return mat ?? (mat = new Material()); }
-            set { mat = value; }
-        }
-
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { mat = value; }
         }
     }
 
@@ -39,7 +31,6 @@ namespace UnityEngine
     // No controller runs: the last state played is recorded, parameters are only stored.
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         internal string state;
         internal Dictionary<string, object> parameters = new Dictionary<string, object>();
 
@@ -52,11 +43,6 @@ namespace UnityEngine
         {
             parameters[name] = true;
         }
-
-        public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
     }
 
     // Playing prints a line instead of sound.
@@ -64,7 +50,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute;
-        public bool loop;
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -83,11 +68,6 @@ namespace UnityEngine
             isPlaying = false;
         }
 
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-
         void Log(AudioClip c)
         {
             if (!mute && c != null)
@@ -102,15 +82,6 @@ namespace UnityEngine
         public void Play(bool withChildren = true)
         {
             isPlaying = true;
-        }
-
-        public void Stop(bool withChildren = true)
-        {
-            isPlaying = false;
-        }
-
-        public void Clear(bool withChildren = true)
-        {
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources and asset types (TextAsset, Texture, Texture2D, Sprite, AudioClip) and the prefab layout loader, written from the game's calls.
+// Stand-in for Unity's Resources and asset types (TextAsset, Texture, Sprite, AudioClip) and the prefab layout loader, written from the game's calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,15 +13,11 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] data) { this.data = data; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
-        public override string ToString() => text;
     }
 
     public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class Sprite : Object { }
     public class AudioClip : Object { }
 

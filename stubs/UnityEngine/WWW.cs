@@ -25,7 +25,6 @@ namespace UnityEngine
         public string url;
         public byte[] bytes = new byte[0];
         public string error;
-        public bool isDone { get { return true; } }
 
         public string text
         {
