@@ -13,9 +13,9 @@ namespace DG.Tweening.Core
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, OutSine, OutQuad, OutBack, OutBounce }
+    public enum Ease { Linear, OutBack, OutBounce, OutQuad, OutSine }
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, FastBeyond360, LocalAxisAdd, WorldAxisAdd }
 
     public abstract class Tween
     {

@@ -124,7 +124,7 @@ namespace UnityEngine
         {
             if (!owner.go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine: " + owner.name + " is inactive, the coroutine does not start");
                 return null;
             }
             var c = new Coroutine { owner = owner, routine = routine, gen = owner.gen };

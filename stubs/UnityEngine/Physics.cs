@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None, Below }
 
     // Every collider is an axis-aligned box in world space; rotation is ignored.
     public class Collider : Component
