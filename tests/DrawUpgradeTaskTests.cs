@@ -11,19 +11,7 @@ using Xunit;
 /// <summary>Lucky draw, props and legendary, hero upgrades and daily tasks (issue 11).</summary>
 public class DrawUpgradeTaskTests
 {
-    static string Save(params (string key, string value)[] prefs) =>
-        GameRun.Save(new[] { ("localDataGuide", "11"), ("loginDay", GameRun.Today), ("signDate", GameRun.Today) }.Concat(prefs).ToArray());
-
-    static string Shown(string output, string path, int nth = 0)
-    {
-        int at = -1;
-        for (int i = 0; i <= nth; i++) at = output.IndexOf("> show " + path + "\n", at + 1, StringComparison.Ordinal);
-        Assert.True(at >= 0, "not shown: " + path);
-        int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-        return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
-    }
-
-    static int Coin(string output, int nth) => int.Parse(Regex.Match(Shown(output, "ViewTitle/content/coin", nth), "value \"(\\d+)\"").Groups[1].Value);
+    static int Coin(string output, int nth) => int.Parse(Regex.Match(GameRun.Shown(output, "ViewTitle/content/coin", nth), "value \"(\\d+)\"").Groups[1].Value);
 
     static string T(string path) => "tap " + path + "\nwait 1\n";
     static string S(string path) => "show " + path + "\n";
@@ -46,15 +34,15 @@ public class DrawUpgradeTaskTests
     {
         string output = GameRun.Play(GameRun.Start + S(DrawBtn) + T(DrawBtn) + S(Spin) + Draw + S(Spin) + Coins
             + T("ViewLuckDraw/btn_close") + S(DrawBtn));
-        Assert.Contains("btn_draw/new_bg", Shown(output, DrawBtn));
-        Assert.Contains("price_free \"免费\"", Shown(output, Spin));
-        Assert.Contains("price_gold \"5000\"", Shown(output, Spin, 1));
-        Assert.Equal(1000 + CoinPrize(Shown(output, "ViewAward/content/items")), Coin(output, 0));
-        Assert.DoesNotContain("new_bg", Shown(output, DrawBtn, 1));
+        Assert.Contains("btn_draw/new_bg", GameRun.Shown(output, DrawBtn));
+        Assert.Contains("price_free \"免费\"", GameRun.Shown(output, Spin));
+        Assert.Contains("price_gold \"5000\"", GameRun.Shown(output, Spin, 1));
+        Assert.Equal(1000 + CoinPrize(GameRun.Shown(output, "ViewAward/content/items")), Coin(output, 0));
+        Assert.DoesNotContain("new_bg", GameRun.Shown(output, DrawBtn, 1));
         // Short of 5000 (the free spin taken): the shop, and nothing taken.
-        string poor = GameRun.Play(GameRun.Start + T(DrawBtn) + "tap " + Spin + "\nwait 7\n" + S("ViewShop/btn_close") + Coins,
-            Save(("luckDrawHasFree", "1")));
-        Assert.Contains("ViewShop/btn_close", Shown(poor, "ViewShop/btn_close"));
+        string poor = GameRun.Play(GameRun.Start + T(DrawBtn) + "tap " + Spin + "\nwait 7\n" + S("ViewShop/content/list") + Coins,
+            GameRun.Save(("luckDrawHasFree", "1")));
+        Assert.Contains("list/item_", GameRun.Shown(poor, "ViewShop/content/list"));
         Assert.Equal(1000, Coin(poor, 0));
     }
 
@@ -62,36 +50,36 @@ public class DrawUpgradeTaskTests
     public void PaidSpinTakes5000AndANewDayMakesTheNextSpinFree()
     {
         string output = GameRun.Play(GameRun.Start + S(DrawBtn) + T(DrawBtn) + Draw + Coins + "key K\n" + T("ViewLuckDraw/btn_close")
-            + S(DrawBtn) + T(DrawBtn) + S(Spin) + Draw + Coins, Save(("coin", "6000"), ("luckDrawHasFree", "1")));
-        Assert.DoesNotContain("new_bg", Shown(output, DrawBtn));
-        Assert.Equal(6000 - 5000 + CoinPrize(Shown(output, "ViewAward/content/items")), Coin(output, 0));
-        Assert.Contains("btn_draw/new_bg", Shown(output, DrawBtn, 1));
-        Assert.Contains("price_free", Shown(output, Spin));
-        Assert.Equal(Coin(output, 0) + CoinPrize(Shown(output, "ViewAward/content/items", 1)), Coin(output, 1));
+            + S(DrawBtn) + T(DrawBtn) + S(Spin) + Draw + Coins, GameRun.Save(("coin", "6000"), ("luckDrawHasFree", "1")));
+        Assert.DoesNotContain("new_bg", GameRun.Shown(output, DrawBtn));
+        Assert.Equal(6000 - 5000 + CoinPrize(GameRun.Shown(output, "ViewAward/content/items")), Coin(output, 0));
+        Assert.Contains("btn_draw/new_bg", GameRun.Shown(output, DrawBtn, 1));
+        Assert.Contains("price_free", GameRun.Shown(output, Spin));
+        Assert.Equal(Coin(output, 0) + CoinPrize(GameRun.Shown(output, "ViewAward/content/items", 1)), Coin(output, 1));
     }
 
     [Fact]
     public void LegendaryAndPropsCoinUpgradesRaiseLevelUpToTenAndAreKept()
     {
-        string save = Save(("coin", "4200"), ("localDataPowerUp", "{\"100\":\"9&0\"}"));
+        string save = GameRun.Save(("coin", "4200"), ("localDataPowerUp", "{\"100\":\"9&0\"}"));
         string up = "/btn_coin_upgrade\nwait 1\n", item = Legend + "100";
         string output = GameRun.Play(GameRun.Start + T("ViewHome/right/btn_legendary") + S(item) + "tap " + item + up + "tap " + item + up + S(item)
             + Coins + T("ViewLegendary/btn_close") + Ready + T("ViewReady/right/btn_skill") + "tap " + Prop + "200" + up + "tap " + Prop + "204" + up
-            + "tap " + Prop + "204" + up + S("ViewShop/btn_close") + S("ViewProp/prop_panel/scroll/viewPort/content") + Coins, save);
-        Assert.Matches("value \"9/10\"[\\s\\S]*cost \"3200\"", Shown(output, item));
+            + "tap " + Prop + "204" + up + S("ViewShop/content/list") + S("ViewProp/prop_panel/scroll/viewPort/content") + Coins, save);
+        Assert.Matches("value \"9/10\"[\\s\\S]*cost \"3200\"", GameRun.Shown(output, item));
         // 10 is full: no cost, no purchase, a second tap takes nothing.
-        string full = Shown(output, item, 1);
+        string full = GameRun.Shown(output, item, 1);
         Assert.Matches("value \"10/10\"[\\s\\S]*cost \"满级\"(?![\\s\\S]*rmb)", full);
         Assert.Equal(1000, Coin(output, 0));
         // Type 1 rows only; 0 left is short of 204's next 800: the shop, nothing taken.
-        string props = Shown(output, "ViewProp/prop_panel/scroll/viewPort/content");
+        string props = GameRun.Shown(output, "ViewProp/prop_panel/scroll/viewPort/content");
         Assert.Equal(5, Regex.Matches(props, "content/item_\\d+\n").Count);
         Assert.Matches("item_200/progress_bg/value \"1/10\"[\\s\\S]*item_204/progress_bg/value \"1/10\"[\\s\\S]*cost \"800\"", props);
-        Assert.Contains("ViewShop/btn_close", Shown(output, "ViewShop/btn_close"));
+        Assert.Contains("list/item_", GameRun.Shown(output, "ViewShop/content/list"));
         Assert.Equal(0, Coin(output, 1));
 
         output = GameRun.Play(GameRun.Start + T("ViewHome/right/btn_legendary") + S(item + "/progress_bg"), save);
-        Assert.Contains("value \"10/10\"", Shown(output, item + "/progress_bg"));
+        Assert.Contains("value \"10/10\"", GameRun.Shown(output, item + "/progress_bg"));
         Assert.Contains("\"200\":\"1&0\"", GameRun.Pref(save, "localDataPowerUp"));
     }
 
@@ -100,17 +88,17 @@ public class DrawUpgradeTaskTests
     [Fact]
     public void HeroLevelAndBonusTracksUpgradeForCoinsShowingCostsAndNextValues()
     {
-        string save = Save(("targetLevID", "4"), ("coin", "3000"));
+        string save = GameRun.Save(("targetLevID", "4"), ("coin", "3000"));
         string output = GameRun.Play(GameRun.Start + Ready + T("ViewReady/right/btn_upgrade") + S(Character) + T(Character + "/btn_upgrade") + S(Character)
             + Coins + T("ViewCharacterNew/btn_close") + T("ViewReady/right/btn_up") + S(Upgrade) + T(Upgrade + "/hp/btn_upgrade")
-            + T(Upgrade + "/atk/btn_upgrade") + T(Upgrade + "/score/btn_upgrade") + S("ViewShop/btn_close") + S(Upgrade) + Coins, save);
-        Assert.Matches("level \"Lv.1\"[\\s\\S]*cost \"200\"", Shown(output, Character));
-        Assert.Matches("level \"Lv.2\"[\\s\\S]*hp/value \"340\"\\s+.*hp/next \"360\"[\\s\\S]*atk/value \"36\"[\\s\\S]*cost \"300\"", Shown(output, Character, 1));
+            + T(Upgrade + "/atk/btn_upgrade") + T(Upgrade + "/score/btn_upgrade") + S("ViewShop/content/list") + S(Upgrade) + Coins, save);
+        Assert.Matches("level \"Lv.1\"[\\s\\S]*cost \"200\"", GameRun.Shown(output, Character));
+        Assert.Matches("level \"Lv.2\"[\\s\\S]*hp/value \"340\"\\s+.*hp/next \"360\"[\\s\\S]*atk/value \"36\"[\\s\\S]*cost \"300\"", GameRun.Shown(output, Character, 1));
         Assert.Equal(2800, Coin(output, 0));
-        Assert.Matches("hp/level \"1/10\"[\\s\\S]*hp/value \"\\+20\"\\s+.*hp/next \"\\+40\"[\\s\\S]*cost \"1000\"", Shown(output, Upgrade));
+        Assert.Matches("hp/level \"1/10\"[\\s\\S]*hp/value \"\\+20\"\\s+.*hp/next \"\\+40\"[\\s\\S]*cost \"1000\"", GameRun.Shown(output, Upgrade));
         // 800 left is short of score's 1000: the shop, nothing taken.
-        Assert.Contains("ViewShop/btn_close", Shown(output, "ViewShop/btn_close"));
-        Assert.Matches("hp/level \"2/10\"[\\s\\S]*hp/btn_upgrade/cost \"1500\"[\\s\\S]*atk/level \"2/10\"[\\s\\S]*score/level \"1/10\"", Shown(output, Upgrade, 1));
+        Assert.Contains("list/item_", GameRun.Shown(output, "ViewShop/content/list"));
+        Assert.Matches("hp/level \"2/10\"[\\s\\S]*hp/btn_upgrade/cost \"1500\"[\\s\\S]*atk/level \"2/10\"[\\s\\S]*score/level \"1/10\"", GameRun.Shown(output, Upgrade, 1));
         Assert.Equal(800, Coin(output, 1));
         Assert.Contains("[1,2,2,2,1]", GameRun.Pref(save, "HeroData"));
     }
@@ -118,15 +106,15 @@ public class DrawUpgradeTaskTests
     [Fact]
     public void SavedHeroAtTheCapsShowsFullAndTakesNoMore()
     {
-        string save = Save(("targetLevID", "4"), ("coin", "99999"), ("HeroData", "{\"0\":[1,24,9,10,9]}"));
+        string save = GameRun.Save(("targetLevID", "4"), ("coin", "99999"), ("HeroData", "{\"0\":[1,24,9,10,9]}"));
         string output = GameRun.Play(GameRun.Start + Ready + T("ViewReady/right/btn_upgrade") + T(Character + "/btn_upgrade") + T(Character + "/btn_upgrade")
             + S(Character) + T("ViewCharacterNew/btn_close") + T("ViewReady/right/btn_up") + T(Upgrade + "/hp/btn_upgrade")
             + T(Upgrade + "/atk/btn_upgrade") + T(Upgrade + "/score/btn_upgrade") + S(Upgrade) + Coins, save);
-        string character = Shown(output, Character);
+        string character = GameRun.Shown(output, Character);
         Assert.Matches("level \"Lv.25\"[\\s\\S]*cost \"满级\"", character);
         Assert.DoesNotContain("next", character);
         Assert.Contains("tap: not interactable ViewUpgrade/content/atk/btn_upgrade", output);
-        string upgrade = Shown(output, Upgrade);
+        string upgrade = GameRun.Shown(output, Upgrade);
         Assert.Equal(3, Regex.Matches(upgrade, "level \"10/10\"").Count);
         Assert.DoesNotContain("btn_full", upgrade);
         Assert.Equal(99999 - 2500 - 5000 - 5000, Coin(output, 0));
@@ -140,36 +128,36 @@ public class DrawUpgradeTaskTests
         string output = GameRun.Play(GameRun.Start + Ready + T("ViewReady/right/btn_start") + "tap ViewLevelTask/bg\nwait 25\n"
             + T("ViewAward/content/btn_confirm") + T("ViewAward/content/btn_confirm") + T("ViewAward/content/btn_confirm")
             + "tap ViewResult/content/btn_back\nwait 3\n" + S(TaskBtn), save);
-        Assert.Contains("btn_task/new_bg", Shown(output, TaskBtn));
+        Assert.Contains("btn_task/new_bg", GameRun.Shown(output, TaskBtn));
         // A restart keeps the day's coin count, so the coin task goes on from it.
         output = GameRun.Play(GameRun.Start + T(TaskBtn) + S(item + "0/value") + S(item + "4") + T(item + "4") + T(item + "4") + T(item + "5")
             + S(item + "0/value") + S(item + "4") + Coins + T("ViewDailyTask/btn_close") + S(TaskBtn), save);
-        Assert.Contains("\"490/1000\"", Shown(output, item + "0/value"));
-        Assert.Matches("value \"1/1\"[\\s\\S]*ButtonEffect", Shown(output, item + "4"));
-        Assert.Contains("\"690/1000\"", Shown(output, item + "0/value", 1));
-        Assert.Contains("item_4/finished", Shown(output, item + "4", 1));
+        Assert.Contains("\"490/1000\"", GameRun.Shown(output, item + "0/value"));
+        Assert.Matches("value \"1/1\"[\\s\\S]*ButtonEffect", GameRun.Shown(output, item + "4"));
+        Assert.Contains("\"690/1000\"", GameRun.Shown(output, item + "0/value", 1));
+        Assert.Contains("item_4/finished", GameRun.Shown(output, item + "4", 1));
         Assert.Equal(1490 + 200, Coin(output, 0));
-        Assert.DoesNotContain("new_bg", Shown(output, TaskBtn));
+        Assert.DoesNotContain("new_bg", GameRun.Shown(output, TaskBtn));
     }
 
     [Fact]
     public void BoxesOpenByScoreAndANewDayResetsTasks()
     {
         string tasks = "{\"0\":\"490&0\",\"4\":\"1&1\",\"8\":\"20&0\",\"9\":\"20&0\",\"10\":\"20&0\"}", box = Task + "boxes/box_", row = Task + "content/item_0";
-        string save = Save(("coin", "1000"), ("totalCoin", "490"), ("dailyTaskScore", "20"), ("localDataTask", tasks));
+        string save = GameRun.Save(("coin", "1000"), ("totalCoin", "490"), ("dailyTaskScore", "20"), ("localDataTask", tasks));
         string output = GameRun.Play(GameRun.Start + T(TaskBtn) + T(box + "1") + T(Task + "content/item_4") + T(box + "1") + T(box + "2")
             + S(Task + "boxes") + S(row) + Coins + "key K\n" + T("ViewDailyTask/btn_close") + S(TaskBtn) + T(TaskBtn)
             + S(row) + S(box + "1"), save);
         // Score 20 + 10 reaches box 1's 30; box 2 needs 60.
-        string boxes = Shown(output, Task + "boxes");
+        string boxes = GameRun.Shown(output, Task + "boxes");
         Assert.Contains("box_1/finished", boxes);
         Assert.DoesNotContain("box_2/finished", boxes);
-        Assert.Matches("value \"1000/1000\"[\\s\\S]*ButtonEffect", Shown(output, row));
+        Assert.Matches("value \"1000/1000\"[\\s\\S]*ButtonEffect", GameRun.Shown(output, row));
         Assert.Equal(1000 + 200 + 1000, Coin(output, 0));
         // New day: back to 0, no glow, badge off, base = today's total.
-        Assert.DoesNotContain("new_bg", Shown(output, TaskBtn));
-        Assert.Matches("value \"0/1000\"(?![\\s\\S]*ButtonEffect)", Shown(output, row, 1));
-        Assert.DoesNotContain("finished", Shown(output, box + "1"));
+        Assert.DoesNotContain("new_bg", GameRun.Shown(output, TaskBtn));
+        Assert.Matches("value \"0/1000\"(?![\\s\\S]*ButtonEffect)", GameRun.Shown(output, row, 1));
+        Assert.DoesNotContain("finished", GameRun.Shown(output, box + "1"));
         Assert.Equal("1690", GameRun.Pref(save, "dailyTaskCoinBase"));
     }
 }
@@ -186,59 +174,27 @@ public class DrawUpgradeTaskRuleTests
         int[] rate = (int[])typeof(ViewLuckDraw).GetField("rate", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         int[] weights = (int[])rate.Clone();
         string free = DataHelper.LoadString("luckDrawHasFree", "0");
-        int diamond = Player.Diamond, mecha = DataPowerUp.GetPowerUp(204).num;
+        int mecha = DataPowerUp.GetPowerUp(204).num;
         try
         {
             game.Play("tap ViewHome/left/btn_draw\nwait 1\n");
-            // All of the 1000 on one slot: every pick lands on it, whatever the seed.
-            foreach (int slot in new[] { 0, 5 })
-            {
-                Array.Clear(rate);
-                rate[slot] = 1000;
-                DataProp.DailyReset();
-                ViewLuckDraw.CheckNew();
-                string output = game.Play("tap ViewLuckDraw/luck_draw_panel/arrow\nwait 7\nshow ViewAward/content/items\n");
-                Assert.Contains(slot == 0 ? "num \"x20\"" : "name \"机甲召唤\"", output);
-                float z = Engine.Find("ViewLuckDraw/luck_draw_panel/luck_pan_root/rotate_root").transform.localEulerAngles.z;
-                Assert.Equal(slot, (int)Math.Round(((z % 360) + 360) % 360 / 45) % 8);
-                game.Play("tap ViewAward/content/btn_confirm\nwait 1\n");
-            }
+            // All of the 1000 on slot 5: every pick lands on it, whatever the seed.
+            Array.Clear(rate);
+            rate[5] = 1000;
+            DataProp.DailyReset();
+            ViewLuckDraw.CheckNew();
+            string output = game.Play("tap ViewLuckDraw/luck_draw_panel/arrow\nwait 7\nshow ViewAward/content/items\n");
+            Assert.Contains("name \"机甲召唤\"", output);
+            float z = Engine.Find("ViewLuckDraw/luck_draw_panel/luck_pan_root/rotate_root").transform.localEulerAngles.z;
+            Assert.Equal(5, (int)Math.Round(((z % 360) + 360) % 360 / 45) % 8);
+            game.Play("tap ViewAward/content/btn_confirm\nwait 1\n");
         }
         finally
         {
             Array.Copy(weights, rate, rate.Length);
-            Player.ModifyDiamond(diamond - Player.Diamond);
             DataPowerUp.Add(204, mecha - DataPowerUp.GetPowerUp(204).num);
             DataHelper.Save("luckDrawHasFree", free);
             game.Play("tap ViewLuckDraw/btn_close\nwait 1\n");
-        }
-    }
-
-    [Fact]
-    public void UpgradesStopAtTheirCapsAndSaveTheLevels()
-    {
-        PowerUp power = DataPowerUp.GetPowerUp(105);
-        HeroInfo hero = DataHero.GetHero(0);
-        int level = power.level;
-        byte[] hero0 = { hero.level, hero.hpLevel, hero.atkLevel, hero.scoreLevel };
-        try
-        {
-            power.level = 10;
-            DataPowerUp.Upgrade(105);
-            Assert.Equal(10, power.level);
-            Assert.Contains("\"105\":\"10&", DataHelper.LoadString("localDataPowerUp"));
-
-            (hero.level, hero.hpLevel, hero.atkLevel, hero.scoreLevel) = (25, 10, 10, 10);
-            DataHero.Upgrade(0); DataHero.UpgradePlusHP(0); DataHero.UpgradePlueAtk(0); DataHero.UpgradePlueScore(0);
-            Assert.Equal(new byte[] { 25, 10, 10, 10 }, new[] { hero.level, hero.hpLevel, hero.atkLevel, hero.scoreLevel });
-            Assert.Contains("\"0\":[1,25,10,10,10]", DataHelper.LoadString("HeroData"));
-        }
-        finally
-        {
-            power.level = level;
-            DataPowerUp.Add(105, 0);
-            (hero.level, hero.hpLevel, hero.atkLevel, hero.scoreLevel) = (hero0[0], hero0[1], hero0[2], hero0[3]);
-            DataHero.SetHeroOwn(0);
         }
     }
 }

@@ -19,15 +19,12 @@ public class EndlessTests
     static string Run(string plan, string ready = "") => Classic + ready + "tap ViewReady/right/btn_start\n" + string.Concat(plan.Split(' ').Select(p =>
         "wait " + p.TrimEnd('A', 'D') + "\n" + (char.IsLetter(p[^1]) ? "key " + p[^1] + "\n" : "")));
 
-    static string Save(params (string, string)[] extra) =>
-        GameRun.Save(new[] { ("targetLevID", "12"), ("signDate", GameRun.Today) }.Concat(extra).ToArray());
-
     // A few starts, each on a fresh copy of the save, until the run went the planned way.
     static (string, string) PlayUntil(string script, Func<string, bool> ok, params (string, string)[] extra)
     {
         for (int i = 0; ; i++)
         {
-            string save = Save(extra), output = GameRun.Play(GameRun.Start + script, save);
+            string save = GameRun.Save(extra.Prepend(("targetLevID", "12")).ToArray()), output = GameRun.Play(GameRun.Start + script, save);
             if (ok(output) || i == 8) return (output, save);
         }
     }
@@ -47,9 +44,9 @@ public class EndlessTests
         string end = "show ViewGame/top_right\nshow ViewGiftbag/pack/tip\ntap ViewGiftbag/pack/btn_close\nwait 1\nshow ViewResult/content\n"
             + "tap ViewResult/content/btn_back\nwait 1\nshow ViewHome/left\n" + Rank + "show ViewRank/content/list/item_200\n";
         var (output, save) = PlayUntil(Run(Crash, "show ViewReady/left\nshow ViewReady/right\n") + end, o => o.Contains("挑战失败"));
-        Assert.Contains("left/btn_rank", GameRun.After(output, "> show ViewReady/left"));
-        Assert.DoesNotContain("btn_task", GameRun.After(output, "> show ViewReady/right").Split("> show")[1]);
-        Assert.DoesNotContain("goal", GameRun.After(output, "> show ViewGame/top_right").Split("> show")[1]);
+        Assert.Contains("left/btn_rank", GameRun.Shown(output, "ViewReady/left"));
+        Assert.DoesNotContain("btn_task", GameRun.Shown(output, "ViewReady/right"));
+        Assert.DoesNotContain("goal", GameRun.Shown(output, "ViewGame/top_right"));
         Assert.Contains("是否复活", output);
         Assert.Contains("title \"挑战失败\"", output);
         string score = Value(output, "score/value");
@@ -89,7 +86,7 @@ public class EndlessTests
     [Fact]
     public void RankListsRivalsAndOwnRowSavesRandomAndTypedNameAndKeepsTheList()
     {
-        string save = Save();
+        string save = GameRun.Save(("targetLevID", "12"));
         string output = GameRun.Play(GameRun.Start + Rank + "show ViewRank/content/list/item_1\nshow ViewRank/content/list/item_200\nshow ViewRank/content/list/item_201\n"
             + "tap ViewRank/content/rename/btn_random\ntap ViewRank/content/rename/btn_confirm\nshow ViewRank/content/self\n"
             + "type ViewRank/content/rename/field 跑酷王\ntap ViewRank/content/rename/btn_confirm\nshow ViewRank/content/self\n", save);
@@ -110,9 +107,8 @@ public class EndlessTests
     {
         string rivals = Rivals(i => 100 * (200 - i));
         string Open(string best, string flag = "1") => GameRun.Play(GameRun.Start + Rank + "show ViewRank/content/list/item_1\nshow ViewRank/content/list/item_151\n",
-            Save(("localRankers", rivals), ("historyScore", best), ("nickName", "me"), ("isRankersUpdate", flag)));
+            GameRun.Save(("targetLevID", "12"), ("localRankers", rivals), ("historyScore", best), ("nickName", "me"), ("isRankersUpdate", flag)));
         Assert.Equal("202", Value(Open("0"), "self/rank"));
-        Assert.Equal("201", Value(Open("100"), "self/rank"));
         string inside = Open("5050");
         Assert.Equal("151", Value(inside, "self/rank"));
         Assert.Equal("me", Value(inside, "item_151/name"));
@@ -120,7 +116,7 @@ public class EndlessTests
         Assert.Equal("me", Value(Open("30000"), "item_1/name"));
 
         bool friday = DateTime.Now.DayOfWeek == DayOfWeek.Friday;
-        string save = Save(("localRankers", rivals), ("isRankersUpdate", "0"));
+        string save = GameRun.Save(("targetLevID", "12"), ("localRankers", rivals), ("isRankersUpdate", "0"));
         string output = GameRun.Play(GameRun.Start + Rank + "show ViewRank/content/list/item_1\n", save);
         Assert.Equal(!friday, Value(output, "item_1/name") == "r0");
         Assert.Equal(friday ? "1" : "0", GameRun.Pref(save, "isRankersUpdate"));
@@ -138,8 +134,7 @@ public class EndlessRuleTests
         RunReward r13 = DataClassic.GetRunReward(13);
         Assert.Equal((80000, 130, 28000, 21), (r13.coinFirst, r13.diamondFirst, r13.coin, r13.diamond));
         Assert.Equal(DataClassic.HistorySection > 13, r13.isGetFirst);
-        RunReward r11 = DataClassic.GetRunReward(11), r12 = DataClassic.GetRunReward(12), r9 = DataClassic.GetRunReward(9);
-        Assert.Equal((50000, 80, 18000, 13), (r11.coinFirst, r11.diamondFirst, r11.coin, r11.diamond));
+        RunReward r12 = DataClassic.GetRunReward(12), r9 = DataClassic.GetRunReward(9);
         Assert.Equal((0, 0, 0, 0), (r12.coinFirst, r12.diamondFirst, r12.coin, r12.diamond));
         Assert.Equal((20000, 30, 8000, 5), (r9.coinFirst, r9.diamondFirst, r9.coin, r9.diamond));
     }

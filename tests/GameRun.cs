@@ -17,11 +17,14 @@ public static class GameRun
 
     public static string Today => DateTime.Now.ToString("yyyyMMdd");
 
-    /// <summary>A save folder holding these PlayerPrefs strings; a later pair wins over an earlier one.</summary>
+    /// <summary>
+    /// A save folder where the guides are done and today is begun and signed, holding these
+    /// PlayerPrefs strings over that.
+    /// </summary>
     public static string Save(params (string key, string value)[] prefs)
     {
         string dir = NewSave();
-        var s = new Dictionary<string, string>();
+        var s = new Dictionary<string, string> { ["localDataGuide"] = "11", ["loginDay"] = Today, ["signDate"] = Today };
         foreach (var (key, value) in prefs) s[key] = value;
         File.WriteAllText(Path.Combine(dir, "prefs.json"), JsonSerializer.Serialize(new { s }));
         return dir;
@@ -51,6 +54,17 @@ public static class GameRun
         output += error.Result;
         Assert.DoesNotContain("Exception", output);
         return output;
+    }
+
+    /// <summary>What the game printed for the nth `show path`, up to the next command.</summary>
+    public static string Shown(string output, string path, int nth = 0)
+    {
+        int at = -1;
+        for (int i = 0; i <= nth; i++) at = output.IndexOf("> show " + path + "\n", at + 1, StringComparison.Ordinal);
+        Assert.True(at >= 0, "not shown: " + path);
+        at = output.IndexOf('\n', at) + 1;
+        int end = output.IndexOf("\n> ", at - 1, StringComparison.Ordinal);
+        return end < 0 ? output.Substring(at) : output.Substring(at, end + 1 - at);
     }
 
     /// <summary>What the script printed after the last line starting with marker.</summary>

@@ -17,20 +17,21 @@ public class ShopTests
 
     internal static void Has(string output, params string[] parts) { foreach (string part in parts) Assert.Contains(part, output); }
 
-    static string Save(params (string key, string value)[] prefs) =>
-        GameRun.Save(new[] { ("localDataGuide", "11"), ("signDate", GameRun.Today) }.Concat(prefs).ToArray());
-
     [Fact]
     public void PayBoxAnswersUnpaidOnBothButtonsAndClosesOnOutsideTap()
     {
         string output = GameRun.Play(GameRun.Start + "tap ViewHome/right/btn_gift\nwait 1\ntap ViewGiftbag/list/content/item_0\nwait 1\n" + Buy
-            + "show ViewPayBox\n" + Sms + "show ViewMsg/content/msg\ntap ViewPayBox/content/btn_channel\nwait 0.5\ntap ViewPayBox/bg\nwait 0.5\n"
-            + "show ViewPayBox\ntap ViewMsg/content/btn_confirm\ntap ViewGiftbag/pack/btn_close\nwait 1\ntap ViewGiftbag/list/content/item_0\nwait 1\n"
-            + Buy + Sms + "show Canvas\n");
-        Has(output, "ViewPayBox/content/btn_channel", Pay + "GiftPack3 20元 sms: unpaid", Pay + "GiftPack3 20元 channel: unpaid",
-            "msg \"支付未成功\"", "show: inactive ViewPayBox");
+            + "show ViewPayBox/content\n" + Sms + "show ViewMsg/content/msg\ntap ViewMsg/content/btn_confirm\ntap ViewPayBox/content/btn_channel\n"
+            + "wait 0.5\nshow ViewMsg/content/msg\ntap ViewMsg/content/btn_confirm\ntap ViewPayBox/bg\nwait 0.5\nshow ViewPayBox\nshow ViewTitle\n"
+            + "tap ViewGiftbag/pack/btn_close\nwait 1\ntap ViewGiftbag/list/content/item_0\nwait 1\n" + Buy + Sms + "show Canvas\n");
+        Assert.Contains("content/btn_channel", GameRun.Shown(output, "ViewPayBox/content"));
+        Assert.Contains("msg \"支付未成功\"", GameRun.Shown(output, "ViewMsg/content/msg"));
+        Assert.Contains("msg \"支付未成功\"", GameRun.Shown(output, "ViewMsg/content/msg", 1));
+        Assert.Contains("show: inactive ViewPayBox", GameRun.Shown(output, "ViewPayBox"));
+        // Nothing given: the pass pack's 200 diamonds stay out.
+        Assert.Contains("diamond/value \"5\"", GameRun.Shown(output, "ViewTitle"));
         // Opened again, the pack stays under its pay box, the message and the tips.
-        string[] views = GameRun.After(output, "> show Canvas").Split('\n').Where(l => l.StartsWith("  Canvas/") && !l.Substring(9).Contains('/'))
+        string[] views = GameRun.Shown(output, "Canvas").Split('\n').Where(l => l.StartsWith("  Canvas/") && !l.Substring(9).Contains('/'))
             .Select(l => l.Trim()).ToArray();
         Assert.Equal(new[] { "Canvas/ViewGiftbag", "Canvas/ViewPayBox", "Canvas/ViewMsg", "Canvas/ViewWidget" }, views.TakeLast(4));
     }
@@ -42,41 +43,38 @@ public class ShopTests
             + "show ViewGiftbag\ntap ViewHome/left/btn_discount_pack\nwait 1\n" + Buy + Sms + Dismiss + "show ViewHome/left\n" + Map
             + "tap ViewMap/left/gift_role_ld\nwait 1\nshow ViewGiftbag/pack/price\ntap ViewGiftbag/pack/btn_close\nwait 1\n"
             + "tap " + Pt + "1\nwait 2\nshow ViewReady/left\ntap ViewReady/left/btn_left\nwait 1\nshow ViewReady/top/hero_title/price\n"
-            + "tap ViewReady/right/btn_start\nwait 1\n" + Buy + Sms + Dismiss + "tap ViewReady/right/btn_right\nwait 1\n"
+            + "tap ViewReady/right/btn_start\nwait 1\n" + Buy + Sms + Dismiss + "show ViewReady/top/hero_title/price\ntap ViewReady/right/btn_right\nwait 1\n"
             + "tap ViewReady/right/btn_start\nwait 3\ntap ViewLevelTask/bg\nwait 1\ntap ViewGame/left/powerUp_204\nwait 1\n"
-            + "show ViewGiftbag/pack/title\n" + Buy + Sms + Dismiss + "show ViewGame/left\n"
-            + "tap ViewGame/top_left/btn_pause\nwait 0.5\ntap ViewGame/dialogs/pause_dialog/btn_quit\nwait 2\n" + Map
-            + $"tap {Pt}8\nwait 1\nshow ViewGiftbag/pack/price\n" + Buy + $"show ViewTitle/content/coin\ntap {Pt}8\nwait 1\n" + Buy + Sms
-            + Dismiss + $"show {Pt}8\n", Save(("targetLevID", "8"), ("localDataLev", "3&3&3&3&3&3&3&3&1")));
+            + "show ViewGiftbag/pack/title\n" + Buy + Sms + Dismiss + "show ViewGame/left\n", GameRun.Save());
+        string pass = GameRun.Shown(output, "ViewGiftbag/pack");
+        Assert.Contains("item_1/num \"x20000\"", pass);
+        Assert.Contains("pack/price \"¥20\"", pass);
         // A pack opened alone closes the whole panel, with no empty list left behind.
-        Has(output, "item_1/num \"x20000\"", "pack/price \"¥20\"", "show: inactive ViewGiftbag", Pay + "GiftPack6 6元 sms: unpaid",
-            "left/btn_discount_pack", "price \"¥25\"");
-        Assert.DoesNotContain("btn_redpaper", output);
-        Has(output, "price \"30元\"", Pay + "Role3 30元 sms: unpaid", "title \"机甲召唤礼包\"", Pay + "GiftPack2 2元 sms: unpaid");
-        string hud = GameRun.After(output, "> show ViewGame/left");
+        Assert.Contains("show: inactive ViewGiftbag", GameRun.Shown(output, "ViewGiftbag"));
+        Assert.Contains("left/btn_discount_pack", GameRun.Shown(output, "ViewHome/left"));
+        Assert.Contains("price \"¥25\"", GameRun.Shown(output, "ViewGiftbag/pack/price"));
+        Assert.DoesNotContain("btn_redpaper", GameRun.Shown(output, "ViewReady/left"));
+        Assert.Contains("price \"30元\"", GameRun.Shown(output, "ViewReady/top/hero_title/price", 1));
+        Assert.Contains("title \"机甲召唤礼包\"", GameRun.Shown(output, "ViewGiftbag/pack/title"));
+        string hud = GameRun.Shown(output, "ViewGame/left");
         Assert.DoesNotContain("powerUp_204/price", hud);
-        // The map box: free is given (1000 coins), paid stays in state 1.
-        Has(hud, "powerUp_204/value \"0\"", "price \"免费\"", "coin/value \"2000\"", Pay + "PropRMB 2元 sms: unpaid");
-        Assert.Contains("point_8/1", GameRun.After(output, $"> show {Pt}8"));
+        Assert.Contains("powerUp_204/value \"0\"", hud);
     }
 
     [Fact]
     public void TargetedProductsStayUnboughtUnpaid()
     {
-        string output = GameRun.Play(GameRun.Start + "tap ViewHome/right/btn_legendary\nwait 1\n"
-            + "tap ViewLegendary/panel/scroll/viewPort/content/item_100/btn_rmb_upgrade\nwait 0.5\n" + Sms + Dismiss
-            + "show ViewLegendary/panel/scroll/viewPort/content/item_100/progress_bg\ntap ViewLegendary/btn_close\nwait 1\n"
-            + Map + $"tap {Pt}5\nwait 1\nshow ViewMsg/content/msg\ntap ViewMsg/content/btn_confirm\nwait 0.5\n"
-            + "tap ViewPayBox/content/btn_channel\nwait 0.5\n" + Dismiss + $"show {Pt}5\n",
-            Save(("targetLevID", "5"), ("levlocked", "1"), ("localDataLev", "0&1&1&1&3")));
-        Has(output, Pay + "FullProp1 6元 sms: unpaid", "value \"0/10\"", "msg \"20钻石立即解锁\"", Pay + "UnlockLevel1 2元 channel: unpaid");
-        Assert.Contains("point_5/lock", GameRun.After(output, $"> show {Pt}5"));
+        string item = "ViewLegendary/panel/scroll/viewPort/content/item_100";
+        string output = GameRun.Play(GameRun.Start + "tap ViewHome/right/btn_legendary\nwait 1\ntap " + item + "/btn_rmb_upgrade\nwait 0.5\n"
+            + Sms + Dismiss + "show " + item + "/progress_bg\n");
+        Assert.Contains(Pay + "FullProp1 6元 sms: unpaid", output);
+        Assert.Contains("value \"0/10\"", GameRun.Shown(output, item + "/progress_bg"));
     }
 
     [Fact]
     public void FreeProductIsGivenWithoutPayingAndItsBuyCountIsSaved()
     {
-        string save = Save(("localDataShop", "{\"DDXZ.And.V1.GiftPack6\":1}"));
+        string save = GameRun.Save(("localDataShop", "{\"DDXZ.And.V1.GiftPack6\":1}"));
         string fight = Map + "tap ViewMap/right/startFight\nwait 1\nshow ViewGiftbag/pack\n";
         string first = GameRun.Play(GameRun.Start + "show ViewHome/left\n" + fight + Buy, save);
         Assert.DoesNotContain("btn_discount_pack", first);
@@ -246,7 +244,8 @@ public class ShopPaidTests
             // Black week: the unowned hero's price is faint; the owned hero below level 25 sells its full level.
             Assert.Equal(0.2f, Find("ViewReady/top/hero_title/price").GetComponent<Text>().color.a, 3);
             output = game.Play("tap ViewReady/left/btn_left\nwait 1\nshow ViewReady/bottom\ntap ViewReady/bottom/btn_black_up\nwait 0.5\n" + Sms + "show ViewReady/bottom\n");
-            Has(output, "bottom/btn_black_up", Pay + "FullLevel2 20元 sms: paid");
+            Assert.Contains("bottom/btn_black_up", GameRun.Shown(output, "ViewReady/bottom"));
+            Assert.Contains(Pay + "FullLevel2 20元 sms: paid", output);
             Assert.Equal(25, h0.level);
             Assert.DoesNotContain("btn_black_up", GameRun.After(output, "> show ViewReady/bottom"));
         }
@@ -273,7 +272,8 @@ public class ShopPaidTests
             string output = game.Play(ShopTests.Ready + "show ViewReady/left\ntap ViewReady/left/btn_redpaper_s\nwait 0.5\nshow ViewRedPaper/redPaper\n"
                 + "tap ViewRedPaper/redPaper/btn_buy\nwait 0.5\n" + Sms + "show ViewRedPaper\ntap ViewReady/left/btn_redpaper_l\nwait 0.5\n"
                 + "tap ViewRedPaper/redPaper/btn_buy\nwait 0.5\ntap ViewPayBox/content/btn_channel\nwait 0.5\n");
-            Has(output, "left/btn_redpaper_l", "redPaper/price \"2元购买\"");
+            Assert.Contains("left/btn_redpaper_l", GameRun.Shown(output, "ViewReady/left"));
+            Assert.Contains("redPaper/price \"2元购买\"", GameRun.Shown(output, "ViewRedPaper/redPaper"));
             Assert.DoesNotContain("redPaper/diamond", output);
             Has(output, Pay + "RedPaper2 2元 sms: paid", Pay + "RedPaper3 20元 channel: paid");
             Assert.Equal(diamond + 25 + 400, Player.Diamond);

@@ -17,9 +17,6 @@ public class SignAchvSettingsTests
 {
     static string Yesterday => DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
 
-    /// <summary>A fresh save folder holding the given PlayerPrefs strings, guides finished.</summary>
-    static string Save(params (string key, string value)[] prefs) => GameRun.Save(prefs.Prepend(("localDataGuide", "11")).ToArray());
-
     const string Sign = "tap ViewSign/content/btn_sign\nwait 1\n";
     const string Achv = "tap ViewHome/left/btn_achv\nwait 1\nshow ViewAchv/content/list\n";
     const string Option = "tap ViewHome/left/btn_option\nwait 1\n";
@@ -27,7 +24,7 @@ public class SignAchvSettingsTests
     [Fact]
     public void SignInGivesTodaysRewardOnce()
     {
-        string save = Save(("targetLevID", "5"));
+        string save = GameRun.Save(("targetLevID", "5"), ("signDate", ""));
         string output = GameRun.Play(GameRun.Start + Sign + "show ViewAward/content/items\nshow ViewSign/content\n"
             + Sign + "tap ViewAward/content/btn_confirm\nwait 1\nshow ViewTitle/content/coin\n", save);
         Assert.Contains("item_0/num \"x1000\"", GameRun.After(output, "> show ViewAward"));
@@ -45,15 +42,15 @@ public class SignAchvSettingsTests
     public void SignInDayRule()
     {
         // Signed today, or the levels not far enough: no sign-in view.
-        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", Save(("targetLevID", "5"), ("signDate", GameRun.Today))));
-        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", Save(("targetLevID", "4"))));
+        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", GameRun.Save(("targetLevID", "5"))));
+        Assert.Contains("show: not found ViewSign", GameRun.Play(GameRun.Start + "show ViewSign\n", GameRun.Save(("targetLevID", "4"), ("signDate", ""))));
         // A new day gives the next day's reward.
-        string save = Save(("targetLevID", "5"), ("signDays", "2"), ("signDate", Yesterday));
+        string save = GameRun.Save(("targetLevID", "5"), ("signDays", "2"), ("signDate", Yesterday));
         string output = GameRun.Play(GameRun.Start + Sign + "show ViewAward/content/items\n", save);
         Assert.Contains("item_0/num \"x2000\"", GameRun.After(output, "> show ViewAward"));
         Assert.Equal("3", GameRun.Pref(save, "signDays"));
         // After seven days the week starts again at day 1.
-        save = Save(("targetLevID", "5"), ("signDays", "7"), ("signDate", Yesterday));
+        save = GameRun.Save(("targetLevID", "5"), ("signDays", "7"), ("signDate", Yesterday));
         output = GameRun.Play(GameRun.Start + "show ViewSign/content/days\n" + Sign + "show ViewAward/content/items\n", save);
         Assert.DoesNotContain("/got", GameRun.After(output, "> show ViewSign"));
         Assert.Contains("item_0/num \"x1000\"", GameRun.After(output, "> show ViewAward"));
@@ -63,7 +60,7 @@ public class SignAchvSettingsTests
     [Fact]
     public void AchievementReachedIsTakenOnceForItsReward()
     {
-        string save = Save(("targetLevID", "5"), ("signDate", GameRun.Today), ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
+        string save = GameRun.Save(("targetLevID", "5"), ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
         string output = GameRun.Play(GameRun.Start + "show ViewHome/left/btn_achv\n" + Achv
             + "tap ViewAchv/content/list/item_0/btn_get\nwait 1\nshow ViewAchv/content/list/item_0\nshow ViewTitle/content/diamond\n"
             + "tap ViewAchv/content/list/item_0/btn_get\n", save);
@@ -79,7 +76,7 @@ public class SignAchvSettingsTests
     public void AchievementStatesAndEveryGoalReachable()
     {
         // Taken ones show got and no button, unreached ones neither; nothing to take: no badge.
-        string save = Save(("targetLevID", "5"), ("signDate", GameRun.Today), ("localAchv", "[0]"),
+        string save = GameRun.Save(("targetLevID", "5"), ("localAchv", "[0]"),
             ("HeroData", "{\"0\":[1,1,1,1,1],\"1\":[1,1,1,1,1]}"));
         string output = GameRun.Play(GameRun.Start + "show ViewHome/left/btn_achv\n" + Achv, save);
         Assert.DoesNotContain("new_bg", GameRun.After(output, "> show ViewHome/left/btn_achv").Split("> tap")[0]);
@@ -90,7 +87,7 @@ public class SignAchvSettingsTests
         Assert.DoesNotContain("item_1/btn_get", list);
         Assert.DoesNotContain("item_1/got", list);
         // Four heroes at level 25 and all 36 stars reach every goal.
-        save = Save(("targetLevID", "15"), ("signDate", GameRun.Today), ("localDataLev", "1&3&3&3&1&3&3&3&1&3&3&3&1&3&3&3"),
+        save = GameRun.Save(("targetLevID", "15"), ("localDataLev", "1&3&3&3&1&3&3&3&1&3&3&3&1&3&3&3"),
             ("HeroData", "{\"0\":[1,25,1,1,1],\"1\":[1,25,1,1,1],\"2\":[1,25,1,1,1],\"3\":[1,25,1,1,1]}"));
         list = GameRun.After(GameRun.Play(GameRun.Start + Achv, save), "> show ViewAchv");
         for (int id = 0; id < 14; id++) Assert.Contains("item_" + id + "/btn_get", list);
@@ -100,7 +97,7 @@ public class SignAchvSettingsTests
     [Fact]
     public void SettingsSwitchesTakeEffectAndAreKept()
     {
-        string save = Save();
+        string save = GameRun.Save();
         string output = GameRun.Play(GameRun.Start + Option + "show ViewSetting/content\ntap ViewSetting/content/btn_music\n"
             + "tap ViewSetting/content/btn_sound\ntap ViewSetting/content/btn_vibrate\nshow ViewSetting/content\n", save);
         string before = output.Substring(output.IndexOf("> show ViewSetting")).Split("> tap")[0];
@@ -181,17 +178,17 @@ public class SignAchvSettingsTests
         const string run = "tap ViewHome/right/btn_enter_pass\nwait 2\ntap ViewMap/scroll/viewPort/content/point/point_1\nwait 2\n"
             + "tap ViewReady/right/btn_start\nwait 2\ntap ViewLevelTask/bg\nwait 2\ntap ViewGame/top_left/btn_pause\nwait 0.5\n"
             + "tap ViewGame/dialogs/pause_dialog/btn_quit\nwait 1\n";
-        string output = GameRun.Play(GameRun.Start + run, Save());
+        string output = GameRun.Play(GameRun.Start + run, GameRun.Save());
         Assert.Contains("[sound] BGM plays bgm_0", output);
         Assert.Contains("[sound] Sound plays slogan_0", output);
         Assert.Contains("[sound] Sound plays click", output);
         Assert.Contains("[sound] BGM plays bgm_1", output);
         // Saved mute flags: sound muted keeps the music, both muted is silent.
-        output = GameRun.Play(GameRun.Start + run, Save(("SoundMute", "1")));
+        output = GameRun.Play(GameRun.Start + run, GameRun.Save(("SoundMute", "1")));
         Assert.DoesNotContain("[sound] Sound", output);
         Assert.Contains("[sound] BGM plays bgm_1", output);
         // A run's banner and pause leave the music switch as it was.
-        string save = Save(("SoundMute", "1"), ("BGMMute", "1"));
+        string save = GameRun.Save(("SoundMute", "1"), ("BGMMute", "1"));
         Assert.DoesNotContain("[sound]", GameRun.Play(GameRun.Start + run, save));
         Assert.Equal("1", GameRun.Pref(save, "BGMMute"));
     }
