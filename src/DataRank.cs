@@ -33,7 +33,8 @@ public class DataRank
             }
             else
             {
-                isRankersUpdate = 0;
+                // 周五已经刷新过就保持标记, 过了周五才清零
+                if (System.DateTime.Now.DayOfWeek != System.DayOfWeek.Friday) isRankersUpdate = 0;
                 string dataStr = DataHelper.LoadString("localRankers", string.Empty);
                 if (!string.IsNullOrEmpty(dataStr))
                 {

@@ -446,6 +446,12 @@ public class Hero : MonoBehaviour {
         hp = Mathf.Min(hp + value , maxHp);
         ViewGame.UpdateHP(hp, maxHp);
     }
+    public void AddMP(int value)
+    {
+        // Mana from a bottle is capped at maxMp, like healing.
+        mp = Mathf.Min(mp + value, maxMp);
+        ViewGame.UpdateMpBar(mp, mp / maxMp);
+    }
     public void Revive()
     {
         isDie = false;

@@ -335,6 +335,7 @@ public class HeroAgent
 
     public static void AddMP(int value)
     {
+        curHero.AddMP(value);
         ViewWidget.PopBlue(value, heroPos);
     }
 

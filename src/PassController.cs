@@ -158,7 +158,7 @@ public class PassController : GameController
         bossKillCount++;
         // Kills may have raised the score after distance scoring stopped, so the goal is checked
         // again.
-        if (score >= curLevel.goal[0])
+        if (!reachScoreGoal && score >= curLevel.goal[0])
         {
             reachScoreGoal = true;
             ViewGame.ReachGoalScore();

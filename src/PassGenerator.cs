@@ -323,6 +323,7 @@ public class PassGenerator
             Obs o = obsList[i];
             GameObject go = ObjectPool.GetObsObj(o.name);
             go.transform.position = new Vector3(GameAttribute.lanePos[o.lane], o.posY, o.posZ);
+            go.transform.localRotation = Quaternion.Euler(new Vector3(0, o.angle, 0));
         }
         // curObsIndex may overshoot obsList.Count. The >= check below handles that.
         curObsIndex += obsFragmentNum;

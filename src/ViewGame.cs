@@ -484,8 +484,8 @@ public class ViewGame
         int index = 0;
         for (index = 0; index < curPowerUpItemList.Count; index++)
         {
-            // The rest are laid out again from the left, 90 units apart.
-            curPowerUpItemList[index].transform.localPosition = new Vector3(90 * index, 0, 0);
+            // The rest are laid out again from the left, 95 units apart like a new icon.
+            curPowerUpItemList[index].transform.localPosition = new Vector3(95 * index, 0, 0);
         }
 
 

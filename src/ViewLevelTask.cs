@@ -63,6 +63,7 @@ public class ViewLevelTask
         if (!isInGame)
         {
             continueLabel.anchoredPosition = new Vector2(0, -220);
+            continueLabel.GetComponent<Text>().color = Color.white;
             btn_buy.SetActive(false);
             price.SetActive(false);
         }

@@ -212,6 +212,8 @@ public class ViewReady
         panel.transform.Find("top").GetComponent<RectTransform>().DOAnchorPosY(200, time);
         panel.transform.Find("right").GetComponent<RectTransform>().DOAnchorPosX(130, time);
 
+        // 动画中再次点击只执行最后一次的方法
+        panel.transform.Find("left").GetComponent<RectTransform>().DOKill();
         panel.transform.Find("left").GetComponent<RectTransform>().DOAnchorPosX(-130, time).OnComplete(delegate ()
         {
             panel.SetActive(false);
