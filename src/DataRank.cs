@@ -33,7 +33,7 @@ public class DataRank
             }
             else
             {
-                // 周五已经刷新过就保持标记, 过了周五才清零
+                // The flag stays set for the rest of Friday and clears on the next day.
                 if (System.DateTime.Now.DayOfWeek != System.DayOfWeek.Friday) isRankersUpdate = 0;
                 string dataStr = DataHelper.LoadString("localRankers", string.Empty);
                 if (!string.IsNullOrEmpty(dataStr))
