@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Lucky draw, props and legendary, hero upgrades and daily tasks (issue 11).</summary>
+/// <summary>Lucky draw, props and legendary, hero upgrades and daily tasks.</summary>
 public class DrawUpgradeTaskTests
 {
     static int Coin(string output, int nth) => int.Parse(Regex.Match(GameRun.Shown(output, "ViewTitle/content/coin", nth), "value \"(\\d+)\"").Groups[1].Value);

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.Json;
 using Xunit;
 
-/// <summary>Issue 10: endless mode from home, its records and rewards, and the rank view.</summary>
+/// <summary>Endless mode from home, its records and rewards, and the rank view.</summary>
 public class EndlessTests
 {
     const string Classic = "tap ViewHome/left/btn_enter_classic\nwait 1\n";
