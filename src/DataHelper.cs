@@ -9,8 +9,7 @@ public class DataHelper
     public static string ReadFile(string fileName)
     {
         // The path is relative to a Resources folder; a missing asset throws here.
-        string strJson = Resources.Load<TextAsset>("File/"+fileName).text;
-        return strJson;
+        return Resources.Load<TextAsset>("File/"+fileName).text;
     }
     public static void Save(string key, string value)
     {

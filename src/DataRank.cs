@@ -59,8 +59,7 @@ public class DataRank
     public static Ranker GetSelfRank()
     {
         string selfName = DataHelper.LoadString("nickName", string.Empty);
-        Ranker r = new Ranker(10000, myRank, selfName, DataClassic.HistoryKills, DataClassic.HistoryScore);
-        return r;
+        return new Ranker(10000, myRank, selfName, DataClassic.HistoryKills, DataClassic.HistoryScore);
     }
 
     public static void UpdateMyRank()

@@ -7,8 +7,7 @@ public class Effect
     //创建一个effect，但不播放
     public static GameObject GetEffectObj(string name)
     {
-        GameObject obj = GameObject.Instantiate(GameRes.GetEffectInst(name));
-        return obj;
+        return GameObject.Instantiate(GameRes.GetEffectInst(name));
     }
 
     //播放一个特效
@@ -21,7 +20,7 @@ public class Effect
     public static void Play(string name, Vector3 pos, Transform parent)
     {
         GameObject prefab = GameRes.GetEffectInst(name);
-        GameObject obj = Object.Instantiate(prefab, pos, prefab.transform.rotation) as GameObject;
+        GameObject obj = Object.Instantiate(prefab, pos, prefab.transform.rotation);
         obj.transform.SetParent(parent);
     }
 

@@ -39,13 +39,13 @@ public class Environment : MonoBehaviour
         skyObj = sky.Find("skyBG").gameObject;
 
         menuScene = transform.Find("MenuScene").gameObject;
-        menuBG = (MeshRenderer)menuScene.transform.Find("menuBG/BG").GetComponent<MeshRenderer>();
+        menuBG = menuScene.transform.Find("menuBG/BG").GetComponent<MeshRenderer>();
         mechs = new GameObject[menuScene.transform.Find("modelMech").childCount];
         for (int i = 0; i < mechs.Length; i++)
         {
             mechs[i] = menuScene.transform.Find("modelMech/hero_" + i).gameObject;
         }
-        float x = (float)Screen.width / (float)Screen.height;
+        float x = (float)Screen.width / Screen.height;
 
         menuScene.transform.Find("menuBG").transform.localScale = new Vector3(x * 1.8f, 1, 1);
     }
@@ -89,7 +89,7 @@ public class Environment : MonoBehaviour
 
     public void FadeToMap()
     {
-        mechs[(int)HeroAgent.ID].SetActive(false);
+        mechs[HeroAgent.ID].SetActive(false);
         HeroAgent.MoveForward();
         menuBG.transform.DOScale(new Vector2(50, 50), .5f).SetDelay(.3f);
         menuBG.material.DOFade(0, .5f).SetDelay(.5f).OnComplete(Hide);

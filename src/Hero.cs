@@ -273,7 +273,7 @@ public class Hero : MonoBehaviour {
     {
 
         // MonsterHurt assumes the target has a Monster component.
-        bool killed = monster.Hurt(value);
+        monster.Hurt(value);
     }
 
     void MPUpdate()
@@ -306,7 +306,6 @@ public class Hero : MonoBehaviour {
             {
                 if (heroController.isGrounded)
                 {
-                    float dis = collider.transform.position.x - self.position.x;
                     GameCamera.Instance.Shake();
                     collider.GetComponent<ColliderUnit>().HitFly();
                 }

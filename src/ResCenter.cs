@@ -91,10 +91,6 @@ public class ResCenter
     //读取txt文件数据
     public static string FileRead(string fileName)
     {
-        string resStr = null;
-
-        resStr = Resources.Load<TextAsset>("Files/" + fileName).text;
-
-        return resStr;
+        return Resources.Load<TextAsset>("Files/" + fileName).text;
     }
 }

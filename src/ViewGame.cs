@@ -459,7 +459,6 @@ public class ViewGame
     /// </summary>
     private static int getIndex(int id)
     {
-        int index = -1;
         for (int i = 0; i < curPowerUpItemList.Count; i++)
         {
             if (curPowerUpItemList[i].name == "" + id)
@@ -467,7 +466,7 @@ public class ViewGame
                 return i;
             }
         }
-        return index;
+        return -1;
     }
     /// <summary>
     /// 移除
@@ -481,8 +480,7 @@ public class ViewGame
         curPowerUpItemList.RemoveAt(getIndex(id));
 
         //刷新坐标
-        int index = 0;
-        for (index = 0; index < curPowerUpItemList.Count; index++)
+        for (int index = 0; index < curPowerUpItemList.Count; index++)
         {
             // The rest are laid out again from the left, 95 units apart like a new icon.
             curPowerUpItemList[index].transform.localPosition = new Vector3(95 * index, 0, 0);

@@ -95,7 +95,7 @@ public class ViewLuckDraw : MonoBehaviour {
     /// </summary>
     private static int initSeed() {
         DateTime now = DateTime.Now;
-        int seed = (int)(((((now.DayOfYear * 24) + now.Hour) * 60 + now.Minute) * 60 + now.Second) * 10 + now.Millisecond / 100);
+        int seed = ((((now.DayOfYear * 24) + now.Hour) * 60 + now.Minute) * 60 + now.Second) * 10 + now.Millisecond / 100;
         UnityEngine.Random.InitState(seed);
         return seed;
     }
@@ -143,9 +143,6 @@ public class ViewLuckDraw : MonoBehaviour {
         // Twelve full turns backward plus the slot's fraction, with a jitter of up to ±0.45 of a
         // slot so the arrow stops inside the slot.
         float angle = 360f * (-12 + (offset + index) * 1 / rate.Length);
-        float final = 360f * index * 1 / rate.Length;
-
-        float absOffset = Mathf.Abs(offset * 3);
         rotate_root.DOLocalRotate(new Vector3(0, 0, angle), rotateTime, RotateMode.FastBeyond360).SetEase(Ease.OutSine).OnComplete(() => {
             RotateComplete(index);
         });
