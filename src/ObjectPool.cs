@@ -46,10 +46,10 @@ public class ObjectPool
 
         string envfoldername = "City";
         // 载入城市环境
-        GameObject[] OBSOBJList = Resources.LoadAll<GameObject>("Scene/Environments/" + envfoldername);
+        GameObject[] CITYOBJList = Resources.LoadAll<GameObject>("Scene/Environments/" + envfoldername);
         // 载入所有floor
         GameObject[] FLOOROBJList = Resources.LoadAll<GameObject>("Scene/Environments/Floor");
-        GameObject[] OBSOBJList2 = Resources.LoadAll<GameObject>("Scene/Environments/Obs");
+        GameObject[] OBSOBJList = Resources.LoadAll<GameObject>("Scene/Environments/Obs");
         // 载入所有怪兽
         GameObject[] MONOBJList = Resources.LoadAll<GameObject>("Scene/Monsters");
         // 载入所有道具
@@ -59,9 +59,9 @@ public class ObjectPool
 
         // Dictionary.Add throws on duplicate keys, so prefab names must be unique across all six
         // folders.
-        for (int i = 0; i < OBSOBJList.Length; i++)
+        for (int i = 0; i < CITYOBJList.Length; i++)
         {
-            sourceObj.Add(OBSOBJList[i].name, OBSOBJList[i]);
+            sourceObj.Add(CITYOBJList[i].name, CITYOBJList[i]);
         }
 
         for (int i = 0; i < FLOOROBJList.Length; i++)
@@ -69,9 +69,9 @@ public class ObjectPool
             sourceObj.Add(FLOOROBJList[i].name, FLOOROBJList[i]);
         }
 
-        for (int i = 0; i < OBSOBJList2.Length; i++)
+        for (int i = 0; i < OBSOBJList.Length; i++)
         {
-            sourceObj.Add(OBSOBJList2[i].name, OBSOBJList2[i]);
+            sourceObj.Add(OBSOBJList[i].name, OBSOBJList[i]);
         }
 
         for (int i = 0; i < MONOBJList.Length; i++)

@@ -26,22 +26,22 @@ public class ViewHome
     {
         panel = (ViewRoot.GetPanel ("ViewHome"));
         //商店
-        Button btn = panel.transform.Find ("right/btn_store").GetComponent<Button>();
+        Button btnStore = panel.transform.Find ("right/btn_store").GetComponent<Button>();
         // Most buttons slide the panel out first and act in the tween's OnComplete, so the next
         // view opens only after the home panel is hidden.
-        btn.onClick.AddListener (() => CloseThisAndDo (ClickStore));
+        btnStore.onClick.AddListener (() => CloseThisAndDo (ClickStore));
         //抽卡
-        Button btn2 = panel.transform.Find ("left/btn_draw").GetComponent<Button>();
-        btn2.onClick.AddListener (() => CloseThisAndDo (ClickDraw));
+        Button btnDraw = panel.transform.Find ("left/btn_draw").GetComponent<Button>();
+        btnDraw.onClick.AddListener (() => CloseThisAndDo (ClickDraw));
         //礼包
-        Button btn3 = panel.transform.Find ("right/btn_gift").GetComponent<Button>();
-        btn3.onClick.AddListener (ClickGift);
+        Button btnGift = panel.transform.Find ("right/btn_gift").GetComponent<Button>();
+        btnGift.onClick.AddListener (ClickGift);
         //传奇
-        Button btn6 = panel.transform.Find ("right/btn_legendary").GetComponent<Button>();
-        btn6.onClick.AddListener (() => CloseThisAndDo (ClickLegent));
+        Button btnLegendary = panel.transform.Find ("right/btn_legendary").GetComponent<Button>();
+        btnLegendary.onClick.AddListener (() => CloseThisAndDo (ClickLegent));
         //通行证模式
-        Button btn7 = panel.transform.Find("right/btn_enter_pass").GetComponent<Button>();
-        btn7.onClick.AddListener(ClickPassModel);
+        Button btnEnterPass = panel.transform.Find("right/btn_enter_pass").GetComponent<Button>();
+        btnEnterPass.onClick.AddListener(ClickPassModel);
         //圣诞礼包
         btn_spring_pack = panel.transform.Find("right/btn_spring_pack").GetComponent<Button>();
         btn_spring_pack.onClick.AddListener(ClickSpringPack);
@@ -49,8 +49,8 @@ public class ViewHome
         Button btnOption = panel.transform.Find ("left/btn_option").GetComponent<Button>();
         btnOption.onClick.AddListener (() => CloseThisAndDo (ClickOption));
         //任务
-        Button btn4 = panel.transform.Find ("left/btn_task").GetComponent<Button>();
-        btn4.onClick.AddListener (() => CloseThisAndDo (ClickTask));
+        Button btnTask = panel.transform.Find ("left/btn_task").GetComponent<Button>();
+        btnTask.onClick.AddListener (() => CloseThisAndDo (ClickTask));
         //成就
         btn_achv = panel.transform.Find("left/btn_achv").GetComponent<Button>();
         btn_achv.onClick.AddListener(() => CloseThisAndDo(ClickAchv));

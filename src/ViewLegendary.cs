@@ -114,30 +114,30 @@ public class ViewLegendary
         // The button gets its row from the selected object, which must be a button directly under
         // a row named "item_<id>".
         GameObject parent = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.transform.parent.gameObject;
-		string index = parent.name;
+		string parentName = parent.name;
 		string type = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name;
 		// For example, "item_12" gives the id 12.
-		int ind = int.Parse(index.Substring(5, index.Length - 5));
-		if (DataPowerUp.GetPowerUp(ind).Value == DataPowerUp.GetPowerUp(ind).MaxValue)
+		int id = int.Parse(parentName.Substring(5, parentName.Length - 5));
+		if (DataPowerUp.GetPowerUp(id).Value == DataPowerUp.GetPowerUp(id).MaxValue)
 			return;
 		switch (type)
 		{
 		case "btn_rmb_upgrade":
                 if (AndroidInterface.Instance.simType == AndroidInterface.SimType.ChinaUnicom)
                 {
-                    DataShop.Buy("DDXZ.And.V1.FullPropDiamond", ind, UpSuccess);
+                    DataShop.Buy("DDXZ.And.V1.FullPropDiamond", id, UpSuccess);
                 }
                 else
                 {
-                    DataShop.Buy("DDXZ.And.V1.FullProp1", ind, UpSuccess);
+                    DataShop.Buy("DDXZ.And.V1.FullProp1", id, UpSuccess);
                 }
 			break;
 		case "btn_coin_upgrade":
 			// The coin upgrade is charged only when the balance covers the cost; otherwise nothing
 			// happens.
-			if(Player.CoinEnough(DataPowerUp.GetPowerUp(ind).CoinCast)){
-				Player.ModifyCoin(-DataPowerUp.GetPowerUp(ind).CoinCast);
-				DataPowerUp.Upgrade(ind);
+			if(Player.CoinEnough(DataPowerUp.GetPowerUp(id).CoinCast)){
+				Player.ModifyCoin(-DataPowerUp.GetPowerUp(id).CoinCast);
+				DataPowerUp.Upgrade(id);
 				UpSuccess();
 			}
 			break;
